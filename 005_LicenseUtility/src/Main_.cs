@@ -1,0 +1,32 @@
+using System;
+
+using Shared.Logging;
+
+using App_Galmetra;
+
+using LicenseUtility.Properties;
+
+namespace LicenseUtility
+{
+	/// <summary>
+	/// Entry point. It sets up logging before the wizard starts so that later errors can be logged.
+	/// </summary>
+	public class Main_
+	{
+		[STAThread]
+		static void Main()
+		{
+			try
+			{
+				// This must run before Workflow.install, whose error path writes to the logger.
+				LogUtils.logger = LogUtils.createLogger(Configuration.appName, severity: LogSeverity.Info);
+				Workflow.install();
+			}
+			catch (Exception e)
+			{
+				Configuration.logger.LogError(e);
+				System.Windows.Forms.MessageBox.Show("An error occured:" + e.Message,Configuration.appName);
+			}
+		}
+	}
+}
