@@ -4,9 +4,7 @@ using Shared;
 using Shared.DataStructures;
 using Shared.DB;
 using Shared.Net;
-using Shared.StringEx;
 using Shared.Setup;
-using Shared.Setup.Setup;
 using Shared.Setup.InstallShield;
 
 namespace AVVID.CallManager

@@ -42,7 +42,7 @@ namespace AVVID.EndpointControl
 
 				if(asyncResults_ != null)
 				{
-					asyncResults_.exceptions.Add(new Exception(exceptionMessage));
+					asyncResults_.exceptions.add(new Exception(exceptionMessage));
 					asyncResults_.IncrementFailed();
 				}
 				else
@@ -161,7 +161,7 @@ namespace AVVID.EndpointControl
 
 				if(asyncResults_ != null)
 				{
-					asyncResults_.exceptions.Add(new Exception(exceptionMessage));
+					asyncResults_.exceptions.add(new Exception(exceptionMessage));
 					asyncResults_.IncrementFailed();
 				}
 				else
@@ -199,7 +199,7 @@ namespace AVVID.EndpointControl
 				
 				if(asyncResults_ != null)
 				{
-					asyncResults_.exceptions.Add(new Exception(exceptionMessage));
+					asyncResults_.exceptions.add(new Exception(exceptionMessage));
 					asyncResults_.IncrementFailed();
 				}
 				else

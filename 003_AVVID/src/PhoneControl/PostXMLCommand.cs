@@ -109,7 +109,7 @@ namespace AVVID.PhoneControl
 				// without one they are wrapped and thrown.
 				if(asyncResults_ != null)
 				{
-					asyncResults_.exceptions.Add(new Exception(exceptionMessage));
+					asyncResults_.exceptions.add(new Exception(exceptionMessage));
 					asyncResults_.IncrementFailed();
 				}
 				else
@@ -147,7 +147,7 @@ namespace AVVID.PhoneControl
 				
 				if(asyncResults_ != null)
 				{
-					asyncResults_.exceptions.Add(new Exception(exceptionMessage));
+					asyncResults_.exceptions.add(new Exception(exceptionMessage));
 					asyncResults_.IncrementFailed();
 				}
 				else

@@ -85,5 +85,15 @@ namespace AVVID.XML
 		/// code that treats this value as the upper bound must be kept in step.
 		/// </summary>
 		PhoneTypeUndefined = 66,
+
+		/// <summary>
+		/// Range ends for PhoneTypeUtils, named on existing members so no number changes: the
+		/// ShoreTel models end at 655, the Cisco range at DesktopClient, and the Avaya models lie
+		/// after PhoneTypeAvaya up to 9621.
+		/// </summary>
+		PhoneType569 = PhoneType655,
+		PhoneTypeCiscoEnd = PhoneTypeDesktopClient,
+		PhoneTypeAvayaStart = PhoneTypeAvaya,
+		PhoneTypeAvayaEnd = PhoneTypeAvaya9621,
 	}
 }

@@ -50,7 +50,7 @@ namespace Shared.Logging
 				aLogger.Application = applicationName;
 				aLogger.SeverityThreshold = logSeverity;
 				logger.AddLogger("Trace", aLogger);
-				string fileName = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase.Substring(@"file:///".Length));
+				string fileName = Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath);
 				// During an ASP.NET request the log goes to the parent of the assembly's folder.
 				if (HttpContext.Current != null) 
 				{
