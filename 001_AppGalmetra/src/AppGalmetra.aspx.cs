@@ -106,7 +106,7 @@ using System.Data.SqlTypes;
 				// types they stay UNKNOWN_TENANT and are rejected below unless a mapping supplies
 				// a tenant.
 				SqlInt32 tenantID;
-				if (Configuration.siteType == Configuration.SITE_TYPE_CLUSTER)
+				if (Configuration.siteType == SITE_TYPE.NO_TENANT)
 					tenantID  = TenantDb.NO_TENANT;
 				else
 					tenantID  = TenantDb.UNKNOWN_TENANT;
@@ -205,7 +205,7 @@ using System.Data.SqlTypes;
 
 						if (user != "")
 						{
-							DataModel.UsersVDs.UsersVDataTable dtUsersV = UsersVDb.getById(user);
+							DataModel.UsersVDs.UsersVRow dtUsersV = UsersVDb.getById(user);
 							siteCodeToCompare = dtUsersV.filter;
 						}
 					

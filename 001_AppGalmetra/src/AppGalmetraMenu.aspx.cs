@@ -41,7 +41,7 @@ namespace App_Galmetra
 				
 				System.Data.SqlTypes.SqlGuid siteFk = System.Data.SqlTypes.SqlGuid.Null;
 				System.Data.SqlTypes.SqlInt32 tenantID;
-				if (Configuration.siteType == Configuration.SITE_TYPE_CLUSTER)
+				if (Configuration.siteType == SITE_TYPE.NO_TENANT)
 				{
 					tenantID = TenantDb.NO_TENANT;
 					siteFk = System.Data.SqlTypes.SqlGuid.Null;
@@ -74,7 +74,7 @@ namespace App_Galmetra
 		/// </summary>
 		public static IPPhoneMenu getDirectoryMenu(System.Data.SqlTypes.SqlGuid siteFk, string deviceName, string ou, string hostUrlAuthority)
 		{
-			IPPhoneMenu directoryMenu = IPPhoneMenu.CreateMenu( IPPhoneClientType.CiscoIPPhone7960G, 
+			IPPhoneMenu directoryMenu = IPPhoneMenu.CreateMenu( IPPhoneClientType.Cisco, 
 				"Directories", "Select a directory" );
 						
 			// Personal Directory
@@ -125,7 +125,7 @@ namespace App_Galmetra
 		
 			// Cluster sites show every custom directory. Other site types show only the
 			// directories mapped to the phone's site.
-			if (Configuration.siteType == Configuration.SITE_TYPE_CLUSTER)
+			if (Configuration.siteType == SITE_TYPE.NO_TENANT)
 			{
 				// Custom Directories.
 				System.Data.DataTable customDirectories = DirectorySiteMapDb.getAllDirectories();

@@ -18,7 +18,6 @@ using System.DirectoryServices.ActiveDirectory;
 using System.Runtime.CompilerServices;
 using System.Web.Caching;
 using App_Galmetra;
-using App_Galmetra.ShortNumberData;
 using AVVID.PhoneControl;
 using Shared;
 using AVVID.XML;
@@ -92,7 +91,7 @@ namespace App_Galmetra
 
                 SqlInt32 tenantID;
 
-                if (Configuration.siteType == Configuration.MULTITENANT)
+                if (Configuration.siteType != SITE_TYPE.NO_TENANT)
                 {
                     tenantID = TenantDb.UNKNOWN_TENANT;
                 }
@@ -327,7 +326,7 @@ namespace App_Galmetra
             CiscoIPPhoneMenu menu =
                 (CiscoIPPhoneMenu)
                 CiscoIPPhoneMenu.CreateMenu(
-                    IPPhoneClientType.CISCO_IPPHONE, name, message);
+                    IPPhoneClientType.Cisco, name, message);
 
             using (DeviceDs.DeviceDataTable devices = DeviceDb.get(new SqlParameter("@name", deviceName)))
             {
@@ -337,7 +336,7 @@ namespace App_Galmetra
                     Configuration.logger.LogDebug(String.Format("Got device with name {0}", deviceName));
                     int model = 7;
                     Int32.TryParse(devices[0].model, out model);
-                    PhoneCapabilities phoneCaps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(model, PhoneType.UNKNOWN));
+                    PhoneCapabilities phoneCaps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(model, PhoneType.PhoneTypeCisco));
                     if (phoneCaps.canDisplayPNGImage)
                     {
                         Configuration.logger.LogDebug(String.Format("Set UseGraphicFileMenu for phone model {0}", model));
@@ -414,7 +413,7 @@ namespace App_Galmetra
             CiscoIPPhoneMenu menu =
                 (CiscoIPPhoneMenu)
                 CiscoIPPhoneMenu.CreateMenu(
-                    IPPhoneClientType.CISCO_IPPHONE, title, message);
+                    IPPhoneClientType.Cisco, title, message);
 
             int pages = MathTools.ceiling((decimal)filters.Rows.Count / (decimal)Configuration.pageSize);
             if (pages > 1)

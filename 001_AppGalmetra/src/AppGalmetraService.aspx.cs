@@ -85,7 +85,7 @@ namespace App_Galmetra
 
           if (directoryID == DIRECTORY_ALL)
           {
-              CiscoIPPhoneMenu menu = AppGalmetraMenu.getDirectoryMenu(siteID, deviceName, ou, host);
+              CiscoIPPhoneMenu menu = (CiscoIPPhoneMenu)AppGalmetraMenu.getDirectoryMenu(siteID, deviceName, ou, host);
 
               // A menu with a single item would add a needless extra screen, so the corporate
               // directory is shown directly instead.
@@ -280,7 +280,7 @@ namespace App_Galmetra
                 // 0 is what is then passed to the phone type lookup.
                 int modelNumber = 7;
                 int.TryParse(devices[0].model, out modelNumber);
-                PhoneCapabilities caps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(modelNumber));
+                PhoneCapabilities caps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(modelNumber, PhoneType.PhoneTypeCisco));
                 if (caps.canDisplayPNGImage)
                 {
                     Configuration.logger.LogDebug(string.Format("Set UseGraphicFileMenu for phone model {0}", modelNumber));
@@ -294,7 +294,7 @@ namespace App_Galmetra
         }
         
         // adding predict menu
-        string url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, local, country);
+        string url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, local, country, "");
 
         // Exactly nine items, for digits 1..9; the digit is glued to the URL's final parameter, so
         // that URL has to end with that parameter.
@@ -313,20 +313,20 @@ namespace App_Galmetra
 
         if (Configuration.useSiteSearchSoftKey)
         {
-            url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, 0, 0);
+            url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, 0, 0, "");
             url += "&amp;siteSearch=1";
             dir.softKeyItemCollection.add(new CiscoIPSoftKeyItem(Configuration.siteSearchSoftKeyLabel, url, index.ToString()));
             index++;
         }
         if (Configuration.useLocalSoftKey && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_DC)
         {
-            url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, 1, 0);
+            url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, 1, 0, "");
             dir.softKeyItemCollection.add(new CiscoIPSoftKeyItem(Configuration.localSearchSoftKeyLabel, url, index.ToString()));
             index++;
         }
         if (Configuration.useCountrySoftKey && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_DC)
         {
-            url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, 0, 1);
+            url = AppGalmetraPredict.getUrl(host, deviceName, 0, "", 1/*predictive*/, ou, 0, 1, "");
             dir.softKeyItemCollection.add(new CiscoIPSoftKeyItem(Configuration.countrySearchSoftKeyLabel, url, index.ToString()));
             index++;
         }
@@ -411,7 +411,7 @@ namespace App_Galmetra
         AVVID.XML.CiscoIPPhoneMenu dir = new CiscoIPPhoneMenu(caption, subCaption);
 
         // adding predict menu
-        string url = AppGalmetraPredict.getUrl(host, deviceName, directoryID, "", 1/*predictive*/, ou, 0, 0);
+        string url = AppGalmetraPredict.getUrl(host, deviceName, directoryID, "", 1/*predictive*/, ou, 0, 0, "");
         for (int predictDigits = 1; predictDigits < 10; predictDigits++)
         {
             dir.menuItemCollection.add(new CiscoIPMenuItem(menuCaption, url + predictDigits.ToString()));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using Shared.DB;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
     public class CallingSearchSpaceDb {

@@ -1,4 +1,5 @@
 using Microsoft.Win32;
+using Registry = Microsoft.Win32.Registry;
 using System;
 using System.Collections;
 using System.Data;
@@ -934,6 +935,7 @@ namespace App_Galmetra
             {
                 if (callManagerIds.Length > 0)
                 {
+                    return callManagerIds[0];
                 }
 
                 return Guid.Empty;

@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using AVVID.PhoneControl;
 using System.Web.UI.WebControls;
 using Shared;
+using App_Galmetra.DataModel;
 
 
 namespace App_Galmetra

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.Web;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
     /// <summary>
@@ -127,7 +128,7 @@ namespace App_Galmetra {
             TenantDs.TenantDataTable tenantDataTable = TenantDb.getTenants();
 
             // Enterprise sites get one fixed, locked entry with tenant id 0.
-            if(Configuration.siteType == CiscoEnum.site_type.EnterpriseSite) {
+            if(Configuration.siteType == SITE_TYPE.NO_TENANT) {
                 // Set enterprise as the only tenant
                 tenantList.Items.Add(new System.Web.UI.WebControls.ListItem("NA - No Tenants","0"));
                 tenantList.Enabled = false;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Data.SqlClient;
 using Shared.DB;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using Shared.DB;
 using System.Data.SqlClient;
 using Shared;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
     /// <summary>

@@ -10,6 +10,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Shared;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra
 {
@@ -78,8 +79,8 @@ namespace App_Galmetra
         protected void loadDirectorySites() {
             // Only the DEVICE_POOL type gets the fixed branch; any other site type loads real
             // mappings from the database.
-            if (Configuration.siteType != SITE_TYPE.DEVICE_POOL) {
-                DirectorySiteMapDs.DirectorySiteMapDataTable sels = DirectorySiteMapDb.getDirectorySites(directoryID);
+            if (Configuration.siteType != SITE_TYPE.DEVICE_POOLS) {
+                DataTable sels = DirectorySiteMapDb.getDirectorySites(directoryID);
                 siteSelector.loadData(sels, "pkid", "{name} / {label}", "label asc, name asc", false);
             } else {
                 // Builds one fixed "All Phones" row, keyed by the null Guid text and marked

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using ComponentArt.Web.UI;
+using App_Galmetra.DataModel;
   
 namespace App_Galmetra
 { 

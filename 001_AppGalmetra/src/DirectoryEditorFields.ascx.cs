@@ -11,6 +11,7 @@ using Shared;
 using Shared.DB;
 using Shared.Web;
 using Shared.DataStructures;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra
 {

@@ -1,5 +1,6 @@
 using System.Data.SqlClient;
 using Shared.DB;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
     /// <summary>

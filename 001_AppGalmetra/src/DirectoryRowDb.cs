@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using Shared.DB;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
     /// <summary>

@@ -73,7 +73,7 @@ namespace App_Galmetra
                 //get the phone type of the device
                 PhoneType phoneType = PhoneTypeUtils.getPhoneTypeFromModelNumber(int.Parse(DeviceDb.get(new SqlParameter[] {
                                 new SqlParameter("@name", name)
-                        })[0].model), PhoneType.UNKNOWN);
+                        })[0].model), PhoneType.PhoneTypeCisco);
                 PhoneCapabilities phoneCapabilities = new PhoneCapabilities(phoneType);
 
                 //get the LDAP information of the user
@@ -122,7 +122,7 @@ namespace App_Galmetra
 
                 string userName = ludt[0].givenName + " " + ludt[0].initials + " " + ludt[0].sn;
 
-                ImageTemplate imageTemplate = showDetailsCardBeforePhotoOnly ? ImageTemplate.TEMPLATE_DETAILS_PLUS_IMAGE : ImageTemplate.TEMPLATE_IMAGE_PLUS_DETAILS;
+                ImageTemplate imageTemplate = showDetailsCardBeforePhotoOnly ? ImageTemplate.ImageUpperRight : ImageTemplate.ImageLeft;
 
                 //check if the JPEG image attribute exists
                 if (!ludt[0].IsjpegPhotoNull())

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using ComponentArt.Web.UI;
 using Microsoft.Win32;
+using Registry = Microsoft.Win32.Registry;
 using Shared;
 
 namespace App_Galmetra

@@ -67,7 +67,7 @@ namespace App_Galmetra
                                 new SqlParameter ("@user_guid", dn) 
                         });
 
-                IPPhoneImageFile ipImageFile = IPPhoneImageFile.CreateImageFile(IPPhoneClientType.CLIENT_TYPE_CISCO_IPPHONE, ludt[0].cn, "Press Exit for user nums.", 0, 0,
+                IPPhoneImageFile ipImageFile = IPPhoneImageFile.CreateImageFile(IPPhoneClientType.Cisco, ludt[0].cn, "Press Exit for user nums.", 0, 0,
                                 DisplayContactCard.getContactCardURL(Request.Url.Authority, dn, name, showDetailsCardBeforePhotoOnly, firstPhoneNumber, secondPhoneNumber, thirdPhoneNumber));
                 ipImageFile.AddSoftKey("Update", "SoftKey:Update");
                 if (showDetailsCardBeforePhotoOnly)

@@ -9,6 +9,7 @@ namespace App_Galmetra {
     using System.Web.UI.HtmlControls;
     using System.ComponentModel;
     using ComponentArt.Web.UI;
+    using App_Galmetra.DataModel;
 
 
     /// <summary>

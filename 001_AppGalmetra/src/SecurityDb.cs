@@ -1,3 +1,4 @@
+using App_Galmetra.DataModel;
 #pragma warning disable 1591
 
 namespace App_Galmetra {

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlTypes;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using App_Galmetra.DataModel;
 
 namespace App_Galmetra {
 
@@ -54,7 +55,7 @@ and siteFk = @siteFk"
         public static TenantSiteMapDs.TenantSiteMapRow getPhoneSiteData(string phoneName) {
             // Returns null when no site type is configured, when the phone is not found, or when
             // any error occurs (the error is logged).
-            if (Configuration.siteType == SITE_TYPE.NONE)
+            if (Configuration.siteType == SITE_TYPE.NO_TENANT)
                 return null;
 
             string fkToReturn = "";

@@ -5,6 +5,7 @@ namespace App_Galmetra {
     using System.Data.SqlTypes;
     using System.Configuration; // web.config/app.config
     using Shared.DB;
+    using App_Galmetra.DataModel;
 
     /// <summary>
     /// TenantUserMap data access helper.
@@ -560,7 +561,7 @@ namespace App_Galmetra {
 
         public static void deleteOrphanMaps() {
             // Sites of type sitWellelor keep mappings even when the user is absent from UsersV.
-            if (Configuration.siteType == SiteTypeEnum.sitWellelor) {
+            if (Configuration.siteType == SITE_TYPE.NO_TENANT) {
                 return;
             }
             DBTools.executeNonQuery(Configuration.connectionString,

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
+using App_Galmetra.DataModel;
 
 
 namespace App_Galmetra {
@@ -386,7 +387,7 @@ namespace App_Galmetra {
 		}
 
 		private void loadTenants(int defaultTenant) {
-			if (Configuration.siteType == Configuration.SITE_TYPE_PRIVATE) {
+			if (Configuration.siteType == SITE_TYPE.NO_TENANT) {
 				tenantPanel.Visible = false;
 				passwordPanel.Visible = false;
 				usersPanel.Visible = false;

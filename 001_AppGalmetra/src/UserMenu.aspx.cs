@@ -105,7 +105,7 @@ namespace App_Galmetra
         {
             int modelNumber = 7;
             int.TryParse(devices[0].model, out modelNumber);
-            PhoneCapabilities caps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(modelNumber));
+            PhoneCapabilities caps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(modelNumber, PhoneType.PhoneTypeCisco));
             if (Configuration.showDetailsSoftKey && caps.canDisplayPNGImage)
             {
                 string menuCaption = "Details";

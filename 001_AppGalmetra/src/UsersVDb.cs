@@ -2,6 +2,7 @@ namespace App_Galmetra
 {
 	using System.Data.SqlClient;
     using System.Configuration; // web.config/app.config
+    using App_Galmetra.DataModel;
 	/// <summary>
 	/// DataAdapter for UsersVDs.
 	/// </summary>

@@ -1736,7 +1736,7 @@ namespace App_Galmetra
             string thirdSearchCode = "";
 
             // get alphabet fields
-            DirectoryFieldDs.DirectoryFieldDataTable directoryFields = DirectoryFieldDb.getDirectoryFields(" searchFieldRole != " + (int)Configuration.DirectoryFieldRoles.None, new SqlParameter("@directoryID", directoryID));
+            DirectoryFieldDs.DirectoryFieldDataTable directoryFields = DirectoryFieldDb.getDirectoryFields(" searchFieldRole != " + DirectoryFieldDb.SEARCH_FIELD_ROLE_NONE, new SqlParameter("@directoryID", directoryID));
 
             row.firstSearchCode = 0;
             row.secondSearchCode = 0;
@@ -2126,7 +2126,7 @@ namespace App_Galmetra
             try
             {
                 HttpContext context = HttpContext.Current;
-                IPPhoneText txt = IPPhoneText.CreateText(IPPhoneClientType.Make_Cisco_Model_7940, title, "", message);
+                IPPhoneText txt = IPPhoneText.CreateText(IPPhoneClientType.Cisco, title, "", message);
                 context.Response.Write(txt.toXML());
                 context.Response.Expires = -1;
                 // Response.End stops the request, so the caller's code after this call does not

@@ -22,7 +22,7 @@ namespace App_Galmetra.PhonePages
 
                 // A non-numeric model throws and goes to handlePhoneError. A missing model
                 // converts to 0.
-                PhoneCapabilities phoneCapabilities = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(Convert.ToInt32(Request["model"]),PhoneType.PHONETYPE_UNKNOWN));
+                PhoneCapabilities phoneCapabilities = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(Convert.ToInt32(Request["model"]),PhoneType.PhoneTypeCisco));
                     
                 float deltaWidth,deltaHeight;
                 // Only screens exactly 498 wide use the full size. Every other model gets a

@@ -127,7 +127,7 @@ namespace Shared.Logging
 	}
 
 	/// <summary>
-	/// Mails each entry to the administrator; the server may be given as host:port.
+	/// Mails each entry to the administrator.
 	/// </summary>
 	public class EmailLogger : Logger
 	{
@@ -144,9 +144,7 @@ namespace Shared.Logging
 		{
 			try
 			{
-				string[] server = smtpServer_.Split(':');
-				System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient(server[0], server.Length > 1 ? int.Parse(server[1]) : 25);
-				client.Send(from_, to_, Application + " log", s);
+				Shared.Net.Mailer.sendMessage(smtpServer_, from_, to_, "", "", Application + " log", s, null, false);
 				return true;
 			}
 			catch (Exception exc)

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="DisplayPhoto.aspx.cs" Inherits="App_Galmetra.DisplayPhoto" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="GetContactCard.aspx.cs" Inherits="App_Galmetra.GetContactCard" %>

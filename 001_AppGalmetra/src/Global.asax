@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="App_Galmetra.Global" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="../AppGalmetra.aspx.cs" Inherits="App_Galmetra.AppGalmetra" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="../AppGalmetraService.aspx.cs" Inherits="App_Galmetra.AppGalmetraService" %>

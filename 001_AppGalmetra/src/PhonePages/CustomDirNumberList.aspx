@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="../CustomDirNumberList.aspx.cs" Inherits="App_Galmetra.CustomDirNumberList" %>

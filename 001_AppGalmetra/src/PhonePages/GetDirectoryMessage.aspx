@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="GetDirectoryMessage.aspx.cs" Inherits="App_Galmetra.PhonePages.GetDirectoryMessage" %>

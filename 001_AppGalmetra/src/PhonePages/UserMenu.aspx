@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="../UserMenu.aspx.cs" Inherits="App_Galmetra.UserMenu" %>
