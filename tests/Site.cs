@@ -3,6 +3,9 @@ using System.IO;
 using System.Net;
 using System.Text;
 
+// The tests share the site, its database and its settings, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
 	/// <summary>
