@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlTypes;
 
 namespace Shared
 {
@@ -41,6 +42,22 @@ namespace Shared
 				return false;
 			}
 			return defaultValue;
+		}
+
+		/// <summary>
+		/// Null or DBNull gives SqlDateTime.Null.
+		/// </summary>
+		public static SqlDateTime toSqlDateTime(object value)
+		{
+			if (value == null || value == DBNull.Value)
+			{
+				return SqlDateTime.Null;
+			}
+			if (value is SqlDateTime)
+			{
+				return (SqlDateTime)value;
+			}
+			return new SqlDateTime(Convert.ToDateTime(value));
 		}
 	}
 
