@@ -74,7 +74,7 @@ namespace App_Galmetra
                 string keyString = getApplicationRegistryKeyString();
                 try
                 {
-                    return Registry.LocalMachine.OpenSubKey(keyString).GetValue("Path").ToString();
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyString)) return key.GetValue("Path").ToString();
                 }
                 catch (Exception exc)
                 {

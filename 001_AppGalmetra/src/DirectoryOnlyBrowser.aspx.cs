@@ -177,7 +177,7 @@ namespace App_Galmetra
                 }
             }
 
-            Grid1.DataSource = new DataView(ludt, "", "sn", DataViewRowState.OriginalRows);
+            Grid1.DataSource = new DataView(ludt, "", "sn", DataViewRowState.CurrentRows);
         }
         private static bool alterNumbers()
         {

@@ -67,6 +67,7 @@ namespace App_Galmetra
                     dr["value"] = getFieldValue(registryValueNames[i]);
                     registryTable.Rows.Add(dr);
                 }
+                key.Close();
             } else {
                 DataRow dr = registryTable.NewRow();
                 dr["key"] = "Login as administrator to view this table";
@@ -79,7 +80,7 @@ namespace App_Galmetra
         }
 
         protected string getFieldValue(string fieldName) {
-            key = Registry.LocalMachine.CreateSubKey(registryKey_);
+            key = key ?? Registry.LocalMachine.CreateSubKey(registryKey_);
             bool isRestitristed = false;
             if(fieldsToHide_ != null) {
                 for (int i = 0; i < fieldsToHide_.Length; i++) {

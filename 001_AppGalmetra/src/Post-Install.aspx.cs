@@ -21,8 +21,8 @@ public class PostInstall : System.Web.UI.Page
     /// Static fields are built once, from configuration read on first use of the type; later
     /// configuration changes do not update them.
     /// </summary>
-    protected static string url_browser = "http://" + Configuration.localIP + "/App-Galmetra/Directory.aspx";
-    protected static string url_browserOnly = "http://" + Configuration.localIP + "/App-Galmetra/DirectoryOnly.aspx";
+    protected static string url_browser = "http://" + Configuration.localIP + "/App-Galmetra/DirectoryBrowser.aspx";
+    protected static string url_browserOnly = "http://" + Configuration.localIP + "/App-Galmetra/DirectoryOnlyBrowser.aspx";
     protected void Page_Load(object sender, EventArgs e)
     {
     }

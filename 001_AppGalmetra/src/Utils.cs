@@ -515,6 +515,8 @@ namespace App_Galmetra
             Configuration.logger.LogStatus("refreshUsers started");
             try
             {
+                // Set at the start as well, so that pages asking while this run goes on start no other run.
+                Configuration.lastRefreshUsers = DateTime.Now;
 
                 ArrayList userIDs = new ArrayList();
                 ArrayList userDeviceMapIDs = new ArrayList();
@@ -665,8 +667,7 @@ namespace App_Galmetra
                 {
                     EndUserDeviceMapDb.delete(String.Join(", ", prevIdsArray));
                 }
-                // lastRefreshUsers is set only after a run that completes, unlike refreshCMData,
-                // which sets its timestamp up front.
+                // lastRefreshUsers is set again once the run completes.
                 Configuration.lastRefreshUsers = DateTime.Now;
 
 

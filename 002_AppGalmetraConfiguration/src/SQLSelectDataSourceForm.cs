@@ -221,6 +221,16 @@ namespace AppGalmetraConfiguration
 				// Leaving the password box resets the table choice. Re-setting the database text
 				// reloads the tables through SelectedIndexChanged when a matching item exists.
 				sqlTableViewName.Text = "";
+				sqlDatabaseName.Items.Clear();
+				try
+				{
+					foreach( System.Data.DataRow row in DBTools.getDataTable( DBTools.getConnectionString( sqlServerName.Text, Configuration.sqlUserName, saPassword.Text, "master" ), "select [name] from sysdatabases" ).Rows )
+						sqlDatabaseName.Items.Add( row["name"] );
+				}
+				catch( System.Exception ex )
+				{
+					Configuration.logger.LogError(ex);
+				}
 				sqlDatabaseName.Text = Configuration.sqlSourceDB;
 				this.Cursor = Cursors.Arrow;
 			}

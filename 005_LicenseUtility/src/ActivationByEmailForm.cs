@@ -28,7 +28,6 @@ using Shared.IO;
 using Shared.Forms;
 using Shared.Setup;
 using Shared.Setup.Forms;
-using Shared.Network.Ldap;
 
 using LicenseUtility.Properties;
 
@@ -78,7 +77,7 @@ namespace LicenseUtility
 				// the whole block starts out selected for copying.
 				activationByEmail.Visible = false;
 				activationByEmail.Text = 
-					$"Application Name: {App_Galmetra.Configuration.appName}\r\n" +
+					$"Application Name: {App_Galmetra.Configuration.APPLICATION_NAME}\r\n" +
 					$"MAC Address: {App_Galmetra.Configuration.localMACs[0]}\r\n" +
 					$"CMID: {App_Galmetra.Configuration.callManagerId}\r\n" +
 					$"Device count: {App_Galmetra.Configuration.numberOfPhones}\r\n" +

@@ -19,13 +19,13 @@ namespace LicenseUtility
 			try
 			{
 				// This must run before Workflow.install, whose error path writes to the logger.
-				LogUtils.logger = LogUtils.createLogger(Configuration.appName, severity: LogSeverity.Info);
+				LogUtils.logger = LogUtils.createLogger(Configuration.APPLICATION_NAME, null, null, LogSeverity.Info);
 				Workflow.install();
 			}
 			catch (Exception e)
 			{
 				Configuration.logger.LogError(e);
-				System.Windows.Forms.MessageBox.Show("An error occured:" + e.Message,Configuration.appName);
+				System.Windows.Forms.MessageBox.Show("An error occured:" + e.Message,Configuration.APPLICATION_NAME);
 			}
 		}
 	}

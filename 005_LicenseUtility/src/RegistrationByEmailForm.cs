@@ -47,7 +47,7 @@ namespace LicenseUtility
 				
 				registrationByEmail.Visible = false;
 				registrationByEmail.Text = 
-					$"Application Name: {Configuration.appName}\r\n" +
+					$"Application Name: {Configuration.APPLICATION_NAME}\r\n" +
 					$"MAC Address: {Configuration.localMACs[0]}\r\n" +
 					$"CMID: {Configuration.callManagerId}\r\n" +
 					"Device count: " + Configuration.numberOfPhones + "\r\n"

@@ -38,7 +38,7 @@ namespace LicenseUtility
 				// The query values are not URL-encoded, so an appName containing spaces or '&'
 				// would alter the query.
 				Process.Start(
-					$"{siteUrl}/RegistrationRequest.aspx?AppName={Configuration.appName}&MAC={Configuration.localMACs[0]}&CMID={Configuration.callManagerId}&DevCount={Configuration.numberOfPhones}"
+					$"{siteUrl}/RegistrationRequest.aspx?AppName={Configuration.APPLICATION_NAME}&MAC={Configuration.localMACs[0]}&CMID={Configuration.callManagerId}&DevCount={Configuration.numberOfPhones}"
 					);
 			}
 			catch (Exception e)

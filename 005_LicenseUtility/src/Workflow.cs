@@ -46,7 +46,7 @@ namespace LicenseUtility
 			catch (Exception e)
 			{
 				Configuration.logger.LogError(e);
-				MessageBox.Show("Error:" + e.Message, Configuration.appName);
+				MessageBox.Show("Error:" + e.Message, Configuration.APPLICATION_NAME);
 			}
 		}
 		

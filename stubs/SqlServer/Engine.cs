@@ -27,6 +27,8 @@ namespace SqlServerStandIn
 		SqliteConnection C;
 		TdsWriter W;
 		bool InRpc;
+		/// <summary>SET NO_BROWSETABLE ON (a client asking for key columns): result sets say which columns are keys.</summary>
+		bool Browse;
 		Dictionary<string, (long id, string type)> catalog = new Dictionary<string, (long, string)>(StringComparer.OrdinalIgnoreCase);
 
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -62,6 +64,8 @@ namespace SqlServerStandIn
 				cmd.ExecuteNonQuery();
 			}
 			c.CreateFunction("newid", () => Guid.NewGuid().ToString().ToUpperInvariant());
+			// checksum(a, b, ...): equal for equal values, text compared without case.
+			c.CreateFunction("checksum", (object[] a) => (long)string.Join("\u0001", a.Select(x => System.Convert.ToString(x, Inv).ToUpperInvariant())).GetHashCode(), true);
 			return c;
 		}
 
@@ -82,10 +86,11 @@ namespace SqlServerStandIn
 		}
 
 		/// <summary>
-		/// A connection reset (pooled connection reused) goes back to the login's database.
+		/// A connection reset (pooled connection reused) goes back to the login's database and options.
 		/// </summary>
 		public void Reset(string database)
 		{
+			Browse = false;
 			if (!Name.Equals(database, StringComparison.OrdinalIgnoreCase)) Open(database);
 		}
 
@@ -243,6 +248,7 @@ namespace SqlServerStandIn
 						if (!Equals(Scalar(condition, "select case when ", " then 1 else 0 end", p), 1L)) i++;
 						break;
 					case "else": case "set": case "begin": case "end": case "declare":
+						if (verb == "set" && what == "no_browsetable") Browse = s[2].Equals("on", StringComparison.OrdinalIgnoreCase);
 						break;
 					case "use":
 						string old = Name;
@@ -336,7 +342,7 @@ namespace SqlServerStandIn
 					if (row[i] is decimal m) scales[i] = Math.Max(scales[i], decimal.GetBits(m)[3] >> 16 & 0xFF);
 				}
 			}
-			W.Result(names, kinds, scales, rows);
+			W.Result(names, kinds, scales, rows, Browse ? r.GetSchemaTable().Rows.Cast<System.Data.DataRow>().Select(x => x["IsKey"] is true).ToArray() : null);
 			Done(0xC1, rows.Count, true);
 		}
 

@@ -49,14 +49,18 @@ namespace SqlServerStandIn
 		/// COLMETADATA and ROW tokens. Kinds: i int, l bigint, b bit, f float, m decimal, d datetime,
 		/// g uniqueidentifier, x varbinary(max), s nvarchar(4000), S nvarchar(max); values are already of the kind's CLR type.
 		/// </summary>
-		public void Result(string[] names, char[] kinds, int[] scales, List<object[]> rows)
+		public void Result(string[] names, char[] kinds, int[] scales, List<object[]> rows, bool[] keys = null)
 		{
+			// A key column goes as NOT NULL, so with the fixed-length type where its kind has one.
+			bool[] fixedKey = names.Select((n, i) => keys != null && keys[i] && "ilbfd".Contains(kinds[i])).ToArray();
 			B(0x81);
 			U16(names.Length);
 			for (int i = 0; i < names.Length; i++)
 			{
 				U32(0);
-				U16(1);
+				U16(keys != null && keys[i] ? 0 : 1);
+				if (fixedKey[i]) B(new byte[] { 0x38, 0x7F, 0x32, 0x3E, 0x3D }["ilbfd".IndexOf(kinds[i])]);
+				else
 				switch (kinds[i])
 				{
 					case 'i': B(0x26); B(4); break;
@@ -72,18 +76,27 @@ namespace SqlServerStandIn
 				}
 				BStr(names[i]);
 			}
+			// COLINFO: each column's number, table 0 and status (8 for a key column).
+			if (keys != null) Token(0xA5, t => { for (int i = 0; i < keys.Length; i++) { t.B(i + 1); t.B(0); t.B(keys[i] ? 8 : 0); } });
 			foreach (var row in rows)
 			{
 				B(0xD1);
 				for (int i = 0; i < row.Length; i++)
 				{
-					Value(kinds[i], scales[i], row[i]);
+					Value(kinds[i], scales[i], row[i], fixedKey[i]);
 				}
 			}
 		}
 
-		void Value(char kind, int scale, object v)
+		void Value(char kind, int scale, object v, bool fixedLength = false)
 		{
+			if (fixedLength)
+			{
+				var t = new TdsWriter();
+				t.Value(kind, scale, v);
+				Raw(t.M.ToArray().Skip(1).ToArray());
+				return;
+			}
 			if (v is DBNull && kind != 'x' && kind != 's' && kind != 'S')
 			{
 				B(0);

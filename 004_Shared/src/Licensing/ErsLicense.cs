@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Shared.Licensing
 {
 	/// <summary>
@@ -15,10 +17,10 @@ namespace Shared.Licensing
 					new XMLParameter[]
 					{
 						new XMLParameter("License ID","licenseID", System.Guid.NewGuid().ToString()),
-						new XMLParameter("Date","date", System.DateTime.Now.ToString()),
+						new XMLParameter("Date","date", System.DateTime.Now.ToString(new CultureInfo("en-US"))),
 						new XMLParameter("Customer name","customerName",""),
 						new XMLParameter("Type","Type","Evaluation"),
-						new XMLParameter("Expiration date","expirationDate",System.DateTime.Now.AddDays(30).ToShortDateString()),
+						new XMLParameter("Expiration date","expirationDate",System.DateTime.Now.AddDays(30).ToString("d", new CultureInfo("en-US"))),
 						new XMLParameter("Phones count","phoneCount","100000")
 					});
 			}

@@ -1,0 +1,3 @@
+<%@ Control Language="C#" %>
+<a href="Manual.aspx">Manual</a> |
+<a href="Support.aspx">Support</a>
