@@ -346,7 +346,7 @@ namespace Tests
 
 		class Settings
 		{
-			[Configurable] public string callManager2 = "10.0.0.2";
+			[Configurable] public string callManager2 = "127.0.0.2";
 			[Configurable] public string mode = "b";
 		}
 
@@ -421,12 +421,12 @@ namespace Tests
 			page.Controls.Add(mode);
 			Settings settings = new Settings();
 			UI.loadControls(page, settings);
-			Assert.Equal("10.0.0.2", page.boxes[1].Text);
+			Assert.Equal("127.0.0.2", page.boxes[1].Text);
 			Assert.Equal(1, mode.SelectedIndex);
-			page.boxes[1].Text = "10.0.0.3";
+			page.boxes[1].Text = "127.0.0.3";
 			UI.safeSetSelectedValue(mode, "c", true);
 			UI.saveControls(page, settings);
-			Assert.Equal("10.0.0.3", settings.callManager2);
+			Assert.Equal("127.0.0.3", settings.callManager2);
 			Assert.Equal("a", settings.mode);
 		}
 	}

@@ -802,7 +802,7 @@ namespace AVVID.AXL
 		}
 
 		/// <summary>
-		/// Returns the call manager version taken from the first row of the response
+		/// Returns the highest call manager version of the response's rows
 		/// </summary>
 		public static string parseResponse(string response, bool cm5or6)
 		{
@@ -811,7 +811,7 @@ namespace AVVID.AXL
 
 			CallManagerVersion ver = new CallManagerVersion();
 			CallManagerVersion verHigh = new CallManagerVersion();
-			verHigh.fullVersion = "CCM3.0";
+			verHigh.fullVersion = "3.0";
 
 			//Parse version info
 			foreach(XmlNode n in d.SelectNodes("//return/row"))
@@ -824,7 +824,7 @@ namespace AVVID.AXL
                     // 4.1, which is greater than 3.0, so "4.1(3)" is returned without the prefix.
                     // Shorter strings throw, and the parse follows the current culture's decimal
                     // separator.
-                    if (float.Parse(ver.fullVersion.Substring(3, 3)) > float.Parse(verHigh.fullVersion.Substring(3, 3)))
+                    if (float.Parse(ver.fullVersion.Substring(3, 3)) > float.Parse(verHigh.fullVersion.Substring(0, 3)))
 					{
 						verHigh.fullVersion = ver.fullVersion.Substring(3);
 					}
@@ -835,7 +835,6 @@ namespace AVVID.AXL
 						n, "version", "5.0(0)");
 					verHigh.fullVersion = ver.fullVersion;
                 }
-                return verHigh.fullVersion;
 			}
 			return verHigh.fullVersion;
 		}

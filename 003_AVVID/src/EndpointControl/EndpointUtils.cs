@@ -72,8 +72,7 @@ namespace AVVID.EndpointControl
 		// Use this to get the phone name
 		public static string getPhoneName(string phoneIP)
 		{
-			// new TimeSpan(1000) is 1000 ticks, i.e. 0.1 ms.
-			string returnString = Shared.Net.Http.httpGet("http://" + phoneIP, null, null, new TimeSpan(1000), 1);
+			string returnString = Shared.Net.Http.httpGet("http://" + phoneIP, null, null, TimeSpan.FromMilliseconds(1000), 1);
 
 			// Returns the first SEP name plus 12 hex digits, or an empty string when there is
 			// none.

@@ -131,8 +131,7 @@ namespace AVVID.PhoneControl
 		// Use this to get the phone name
 		public static string getPhoneName(string phoneIP)
 		{
-			// new TimeSpan(1000) is 1000 ticks, i.e. 0.1 ms, not one second.
-			string returnString = Shared.Net.Http.httpGet("http://" + phoneIP, null, null, new TimeSpan(1000), 1);
+			string returnString = Shared.Net.Http.httpGet("http://" + phoneIP, null, null, TimeSpan.FromMilliseconds(1000), 1);
 
 			// Finds the first "SEP" followed by 12 hex digits; returns an empty string when none
 			// is found.

@@ -43,10 +43,8 @@ namespace AVVID.Utils
 				
 				if(string.Compare(SocketCommand.handshakeString, readString) != 0)
 				{
-					// On a handshake mismatch the socket is closed and nulled, yet execution
-					// continues into the write below.
 					socket.Close();
-					socket = null;
+					throw new Exception("The service did not answer the handshake.");
 				}
 				else
 				{
@@ -88,8 +86,7 @@ namespace AVVID.Utils
 			}
 			finally
 			{
-				// Runs on every path, including the throws above; the socket variable may already
-				// be null here after a handshake mismatch.
+				// Runs on every path, including the throws above.
 				reader.Close();
 				reader = null;
 				writer.Close();
