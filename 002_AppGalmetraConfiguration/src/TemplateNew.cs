@@ -5,66 +5,23 @@ using System.Windows.Forms;
 namespace AppGalmetraConfiguration
 {
 	/// <summary>
-	/// Page of the configuration wizard: a title, a status bar and the Back, Next and Cancel
-	/// buttons, all direct children of the form. Cancel, or closing the window, ends the wizard,
+	/// Page of the configuration wizard, on the shared wizard page, with the wizard's own
+	/// protected validateFields and saveFields. Cancel, or closing the window, ends the wizard,
 	/// whose other pages are only hidden.
 	/// </summary>
-	public class TemplateNew : Form
+	public class TemplateNew : Shared.Setup.Forms.TemplateNew
 	{
-		public Button btnBack;
-		public Button btnNext;
-		public Button btnCancel;
-		public Label title;
-		public Label statusBar;
-
 		public TemplateNew()
 		{
-			this.btnBack = new Button();
-			this.btnNext = new Button();
-			this.btnCancel = new Button();
-			this.title = new Label();
-			this.statusBar = new Label();
-			this.SuspendLayout();
 			this.btnBack.Name = "btnBack";
-			this.btnBack.Text = "< Back";
-			this.btnBack.Location = new Point(402, 397);
-			this.btnBack.Size = new Size(72, 24);
 			this.btnNext.Name = "btnNext";
-			this.btnNext.Text = "Next >";
-			this.btnNext.Location = new Point(474, 397);
-			this.btnNext.Size = new Size(72, 24);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Text = "Cancel";
-			this.btnCancel.Location = new Point(558, 397);
-			this.btnCancel.Size = new Size(72, 24);
 			this.btnCancel.Click += new EventHandler(this.cancel_Click);
 			this.title.Name = "title";
-			this.title.Font = new Font(FontFamily.GenericSansSerif, 12F, FontStyle.Bold);
 			this.title.Location = new Point(17, 20);
 			this.title.Size = new Size(600, 40);
 			this.statusBar.Name = "statusBar";
-			this.statusBar.Location = new Point(9, 383);
-			this.statusBar.Size = new Size(380, 40);
-			this.ClientSize = new Size(644, 432);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "App-Galmetra Configuration";
-			this.Controls.Add(this.btnBack);
-			this.Controls.Add(this.btnNext);
-			this.Controls.Add(this.btnCancel);
-			this.Controls.Add(this.title);
-			this.Controls.Add(this.statusBar);
-			this.ResumeLayout(false);
-		}
-
-		public string status
-		{
-			set
-			{
-				statusBar.Text = value;
-				statusBar.Refresh();
-			}
 		}
 
 		public virtual void initFields()
@@ -75,7 +32,7 @@ namespace AppGalmetraConfiguration
 		{
 		}
 
-		protected virtual bool validateFields()
+		protected new virtual bool validateFields()
 		{
 			return true;
 		}
