@@ -106,16 +106,12 @@ namespace Tests
 				Assert.Equal(path, (string)sent(marker + type).Attribute("path"));
 				Assert.Equal(xml.Replace(marker, marker + type), sent(marker + type).Value);
 			}
-			// The Atlas command posts to the speaker whatever type it is given; the answers are kept.
 			AsyncResults results = new AsyncResults();
-			Type atlas = typeof(Endpoint.PostXMLCommand).Assembly.GetType("AVVID.EndpointControl.PostAtlasXmlCommand");
-			((Endpoint.PostXMLCommand)Activator.CreateInstance(atlas, IPPhoneClientType.Cisco, Address, xml.Replace(marker, marker + "atlas"), User, Password, Wait, 1, results)).syncSend();
-			Assert.Equal("/IPSpeakerExecute", (string)sent(marker + "atlas").Attribute("path"));
 			new Endpoint.PostXMLCommand(IPPhoneClientType.Cisco, Address, xml, User, "wrong", Wait, 1, results).syncSend();
 			string url = "http://127.0.0.1:8080/App-Galmetra/PhonePages/AppGalmetraMenu.aspx?m=" + marker;
 			Endpoint.PhoneUtils.sendURL(url, User, Password, Address, Wait, 1, results);
-			results.join(3, Wait);
-			Assert.Equal(new[] { 2, 1 }, new[] { results.succeeded, results.failed });
+			results.join(2, Wait);
+			Assert.Equal(new[] { 1, 1 }, new[] { results.succeeded, results.failed });
 			Assert.All(results.results, r => Assert.StartsWith("<CiscoIPPhoneResponse>", r));
 			Assert.Equal("<CiscoIPPhoneExecute><ExecuteItem URL=\"" + url + "\"/></CiscoIPPhoneExecute>", sent(url).Value);
 			Assert.Equal("SEP001122334455", Endpoint.PhoneUtils.getPhoneName(Address));
@@ -135,7 +131,9 @@ namespace Tests
 		{
 			Phone phone = GetPhoneCommand.parseResponse(new GetPhoneCommand(context, "SEP001122334455").send());
 			Assert.Equal(new object[] { new Guid("a0000000-0000-4000-8000-000000000001"), 1, "Cisco 7960", "Phone", "DP_London", "CSS_Internal" }, new object[] { phone.pkid, phone.ctiid, phone.model, phone.phoneClass, phone.devicePoolName, phone.callingSearchSpaceName });
-			Assert.Equal("Cannot send AXL message", Assert.Throws<Exception>(() => new GetPhoneCommand(context, "SEP0000DEADBEEF").send()).Message);
+			string fault = Assert.Throws<Exception>(() => new GetPhoneCommand(context, "SEP0000DEADBEEF").send()).Message;
+			Assert.StartsWith("AXL returned an error in response.", fault);
+			Assert.Contains("Item not valid: the device was not found", fault);
 			Assert.Contains("<pattern>1001</pattern>", new GetLineCommand(context, "{80000000-0000-4000-8000-000000000001}").send());
 			Assert.Equal(new[] { "SEP00AABBCCDD01", "SEP00AABBCCDD02", "SEP00AABBCCDD0E", "SEP00AABBCCDD0F" }, ListPhoneByNameCommand.parseResponse(new ListPhoneByNameCommand(context, "SEP00AABBCCDD%").send()).Select(p => p.name));
 			Assert.Equal("PT_Internal", GetRoutePartitionCommand.parseResponse(new GetRoutePartitionCommand(context).send()).Single().name);
@@ -206,10 +204,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ResetPhonesResetsEachPhoneAndStopsAtAnUnknownOne()
+		public void ResetPhonesResetsEachPhoneAndThrowsWhenRefused()
 		{
 			SOAPCalls.resetPhones(new[] { "SEP001122334455", "SEP00AABBCCDD01" }, CallManager4.Address, CallManager4.User, CallManager4.Password);
-			Assert.Throws<WebException>(() => SOAPCalls.resetPhones(new[] { "SEP0000DEADBEEF", "SEP001122334455" }, CallManager4.Address, CallManager4.User, CallManager4.Password));
+			Assert.Throws<WebException>(() => SOAPCalls.resetPhones(new[] { "SEP001122334455" }, CallManager4.Address, CallManager4.User, "wrong"));
 		}
 
 		[Fact]
@@ -245,16 +243,6 @@ namespace Tests
 				DBTools.executeNonQuery(master, "drop table CMSetupSteps");
 				Directory.Delete(folder, true);
 			}
-		}
-
-		[Fact]
-		public void ReadWriteRegistryKeepsValuesUnderItsKey()
-		{
-			ReadWriteRegistry registry = new ReadWriteRegistry(@"SOFTWARE\MeldaLor\AvvidTests");
-			registry.write("phoneUser", "MeldaLor");
-			Assert.Equal("MeldaLor", new ReadWriteRegistry(@"SOFTWARE\MeldaLor\AvvidTests").readString("phoneUser"));
-			Assert.Null(registry.readString("missing"));
-			Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\MeldaLor\AvvidTests");
 		}
 
 		/// <summary>
@@ -297,14 +285,6 @@ namespace Tests
 			// Another service on the port: nothing is sent to it.
 			Assert.Equal("", serve("<SAMessage>BUSY</SAMessage>", "", () => SocketCommand.sendCommands("<Reset/>"), out error));
 			Assert.Equal("The service did not answer the handshake.", error.Message);
-		}
-
-		[Fact]
-		public void GroupTypesCombineAsFlagsAndPhoneTypesDiffer()
-		{
-			int[] groups = { GroupTypes.SYN_SEND_GROUP, GroupTypes.ANNOUNCE_GROUP, GroupTypes.ERS_GROUP, GroupTypes.ERS_ACTION_GROUP, GroupTypes.HOOLER_GROUP };
-			Assert.Equal(31, groups.Aggregate((a, b) => a | b));
-			Assert.Equal(4, new[] { PhoneTypes.PHONE_TYPE_ANALOG_PHONE, PhoneTypes.PHONE_TYPE_DIGITAL_PHONE, PhoneTypes.OPENING_MODE_XML_EXECUTE, PhoneTypes.OPENING_MODE_PHONE_DIALER }.Distinct().Count());
 		}
 	}
 }

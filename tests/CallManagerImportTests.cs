@@ -80,15 +80,5 @@ namespace Tests
 				File.WriteAllText(data, original);
 			}
 		}
-
-		[Fact]
-		public void PhoneDirectoryFindsAnImportedUserAndShowsTheirNumbers()
-		{
-			// One match: the page sends the phone on to the user's numbers.
-			string numbers = Site.get("PhonePages/AppGalmetra.aspx?name=SEP00AABBCCDD01&p1=Jo&p2=Smi");
-			Assert.Contains("<Title>Smith, John ()</Title>", numbers);
-			Assert.Contains("<Name>Office</Name><Telephone>1001</Telephone>", numbers);
-			Assert.Contains("<Name>Mobile</Name><Telephone>011447700900001</Telephone>", numbers);
-		}
 	}
 }

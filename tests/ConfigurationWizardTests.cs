@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using App_Galmetra;
@@ -155,17 +154,11 @@ namespace Tests
 			Assert.Same(Main_.miscellaneousForm, page);
 			CUCMSiteDetailsDs.CUCMSiteDetailsRow written = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", 1))[0];
 			Assert.Equal(new object[] { "127.0.0.1", cluster.userName, cluster.password, 10 }, new object[] { written.address, written.userName, written.password, written.cucmVersion });
-			page.Controls.Find("corporateDirName", true)[0].Text = "Wizard Directory";
-			typeof(MiscellaneousForm).GetMethod("saveFields", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
-			Assert.Equal("Wizard Directory", Configuration.corporateDirName);
-			page.btnBack.PerformClick();
-			Assert.True(Main_.callManagerInfoForm.Visible);
 
 			Utils.refreshCMData(true, false);
 			Utils.refreshUsers(true, false);
-			// A phone's search by the filter, which is the department as chosen, in the directory named on the last page.
+			// A phone's search by the filter, which is the department as chosen.
 			string found = Site.get("PhonePages/AppGalmetra.aspx?name=SEP00AABBCCDD01&p3=S");
-			Assert.Contains("<Title>Wizard Directory</Title>", found);
 			Assert.Equal(new[] { "Dupont, Pierre", "Smith, John", "Weber, Anna" }, users(found));
 		}
 

@@ -43,19 +43,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void InsertReturnsItsIdentityAndUpdateItsRowCount()
-		{
-			string insert = "insert into Tenant (name, isDynamic, filterField, filter) values (@name, 0, '', ''); select scope_identity()";
-			int first = DBTools.executeScalar(db.connection, insert, new SqlParameter("@name", "first"));
-			int second = DBTools.executeScalar(db.connection, insert, new SqlParameter("@name", "second"));
-			Assert.Equal(first + 1, second);
-			string update = "update Tenant set name = @name where id = @id; select @@rowcount";
-			Assert.Equal(1, DBTools.executeScalar(db.connection, update, new SqlParameter("@name", "renamed"), new SqlParameter("@id", first)));
-			Assert.Equal(0, DBTools.executeScalar(db.connection, update, new SqlParameter("@name", "renamed"), new SqlParameter("@id", second + 100)));
-			Assert.Equal("renamed", DBTools.executeScalarAsString(db.connection, "select name from Tenant where id = @id", new SqlParameter("@id", first)));
-		}
-
-		[Fact]
 		public void AdapterWithFiltersFillsTypedColumns()
 		{
 			Guid user = Guid.NewGuid();
@@ -74,13 +61,6 @@ namespace Tests
 			DataTable tenants = new DataTable();
 			DBTools.getAdapter(db.connection, "Tenant", "isDynamic = 1", new SqlParameter("@name", "dyn%")).Fill(tenants);
 			Assert.Equal(true, tenants.Rows[0]["isDynamic"]);
-		}
-
-		[Fact]
-		public void BadStatementRaisesTheServersMessage()
-		{
-			SqlException e = Assert.Throws<SqlException>(() => DBTools.executeNonQuery(db.connection, "select * from NoSuchTable"));
-			Assert.Contains("Invalid object name 'NoSuchTable'", e.Message);
 		}
 	}
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Diagnostics;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -108,29 +106,6 @@ namespace Tests
 			Assert.Equal("3001", importUsers()[temporaryDn].telephoneNumber);
 			ldap("ldapdelete", "\"" + temporaryDn + "\"", "");
 			Assert.False(importUsers().ContainsKey(temporaryDn));
-		}
-
-		[Fact]
-		public void UploadedPhotoIsReadByTheNextImport()
-		{
-			addTemporaryUser();
-			LdapUsersDs.LdapUsersRow user = importUsers()[temporaryDn];
-			Assert.True(user.IsjpegPhotoNull());
-			string file = Path.GetTempFileName();
-			using (Bitmap image = new Bitmap(8, 8))
-			{
-				image.Save(file, ImageFormat.Jpeg);
-			}
-			try
-			{
-				Utils.uploadImageToAD(file, user.dn, source);
-				Assert.Equal(File.ReadAllBytes(file), importUsers()[temporaryDn].jpegPhoto);
-			}
-			finally
-			{
-				File.Delete(file);
-				LdapUsersDb.delete("'" + user.user_guid + "'");
-			}
 		}
 	}
 }

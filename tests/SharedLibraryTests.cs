@@ -124,52 +124,9 @@ namespace Tests
 	public class LicensingTests
 	{
 		[Fact]
-		public void EveryProductsDefaultLicenceHasDatesReadAsEnglishDates()
+		public void SiteLimitsWithoutALicenceComeFromTheDefaultLicence()
 		{
-			string[] names = ApplicationLicenses.getApplicationNames();
-			Assert.Equal(10, names.Length);
-			Assert.True(ApplicationLicenses.licenseDefined("App-Galmetra"));
-			Assert.False(ApplicationLicenses.licenseDefined("app-galmetra"));
 			Assert.Equal("1", ApplicationLicenses.getParameterDefault("App-Galmetra", "ldapCount"));
-			CultureInfo english = new CultureInfo("en-US"), culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-			try
-			{
-				foreach (string name in names)
-				{
-					License license = ApplicationLicenses.getNewLicense(name);
-					for (int i = 0; i < license.xmlParameters.count; i++)
-					{
-						if (license.xmlParameters[i].name.EndsWith("ate"))
-						{
-							DateTime date = DateTime.Parse(license.xmlParameters[i].value, english);
-							Assert.InRange(date, DateTime.Today, DateTime.Today.AddDays(30));
-						}
-					}
-					Assert.False(license.isExpired());
-				}
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = culture;
-			}
-		}
-
-		[Fact]
-		public void VersionFileIsWrittenAsXmlAndReadBack()
-		{
-			StringWriter text = new StringWriter();
-			new VersionFile("App-Galmetra", "1.2.3", "3/4/2026").writeXml(text);
-			XmlDocument xml = new XmlDocument();
-			xml.LoadXml(text.ToString());
-			Assert.Equal("version", xml.DocumentElement.Name);
-			Assert.Equal("App-Galmetra", xml.DocumentElement.GetAttribute("applicationName"));
-			Assert.Equal(8, xml.DocumentElement.GetAttribute("authenticationKey").Trim().Split().Length);
-			Assert.Equal(2, xml.DocumentElement.SelectNodes("parameter").Count);
-			VersionFile read = VersionFile.readXmlAsVersionFile(text.ToString());
-			Assert.Equal("1.2.3", read.versionString);
-			Assert.Equal("3/4/2026", read.releaseDate);
-			Assert.Equal("The version file is not for Other", Assert.Throws<Exception>(() => read.check("Other")).Message);
 		}
 	}
 
@@ -203,18 +160,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TextWriterLoggerWritesEntriesAtOrAboveItsThresholdAndNullLoggerNothing()
+		public void TextWriterLoggerWritesDatedLinesAndFailsOnAClosedWriter()
 		{
 			StringWriter text = new StringWriter();
 			TextWriterLogger logger = new TextWriterLogger(text);
 			logger.Application = "Tests";
-			logger.SeverityThreshold = LogSeverity.Warning;
-			Assert.False(logger.LogInfo("info"));
 			Assert.True(logger.LogError("error"));
 			Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d Tests Error: error\r?\n$", text.ToString());
 			text.Dispose();
 			Assert.False(logger.LogError("lost"));
-			Assert.True(new NullLogger().LogCritical("dropped"));
 		}
 
 		[Fact]

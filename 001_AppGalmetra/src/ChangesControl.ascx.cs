@@ -15,8 +15,7 @@ namespace App_Galmetra {
             if(!IsPostBack)
             {
                 DataSet ds = new DataSet();
-                // The path is relative to this control's folder, so moving the control breaks it;
-                // the XML is read again on every non-postback request.
+                // The XML is read again on every non-postback request.
                 ds.ReadXml(MapPath("~/ribbon/XML/OfficeMenu/Changes.xml"));
                 Grid1.DataSource = ds;
                 Grid1.DataBind();

@@ -560,7 +560,7 @@ namespace App_Galmetra {
         }
 
         public static void deleteOrphanMaps() {
-            // Sites of type sitWellelor keep mappings even when the user is absent from UsersV.
+            // Sites without tenants keep mappings even when the user is absent from UsersV.
             if (Configuration.siteType == SITE_TYPE.NO_TENANT) {
                 return;
             }

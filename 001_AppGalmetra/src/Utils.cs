@@ -609,7 +609,7 @@ namespace App_Galmetra
 
                     // Sixteen device-map queries, sent as one lowercase hex digit, "0" to "f".
                     // This loop has no try/catch, so one failure aborts the run and skips both
-                    // deletion steps and the lastRefreshUsers update.
+                    // deletion steps.
                     for (int page = 0; page < 16; page++)
                     {
                         String queryPage = page.ToString("X1").ToLower();

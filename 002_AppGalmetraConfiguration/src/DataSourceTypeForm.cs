@@ -90,8 +90,8 @@ namespace AppGalmetraConfiguration
             if (validateFields())
             {
                 //Reset data destinations when changing ds type
-                if ((dataSourceTypeSQLServer.Checked && Configuration.dataSourceType != Configuration.DATASOURCE_TYPE_SQL)
-                || (!dataSourceTypeSQLServer.Checked && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_SQL))
+                if ((dataSourceTypeSQLServer.Checked && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_AD)
+                || (dataSourceTypeActiveDirectory.Checked && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_SQL))
                 {
                     //Force the user to select a new database
                     Configuration.sqlSourceDB = "";

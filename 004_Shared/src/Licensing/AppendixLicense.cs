@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 namespace Shared.Licensing
 {
@@ -28,17 +27,17 @@ namespace Shared.Licensing
                         new XMLParameter[]
 						   {
 							   new XMLParameter("License ID", ApplicationLicenses.PARAMETER_NAME_LICENSE_ID, Guid.NewGuid().ToString()),
-							   new XMLParameter("Date", ApplicationLicenses.PARAMETER_NAME_DATE, DateTime.Now.ToString(new CultureInfo("en-US"))),
+							   new XMLParameter("Date", ApplicationLicenses.PARAMETER_NAME_DATE, DateTime.Now.ToString()),
 							   new XMLParameter("Customer name", ApplicationLicenses.PARAMETER_NAME_CUSTOMER_NAME, ""),
 							   new XMLParameter("Type", ApplicationLicenses.PARAMETER_NAME_TYPE, ApplicationLicenses.PARAMETER_VALUE_TYPE_EVALUATION),
-							   new XMLParameter("Expiration date", ApplicationLicenses.PARAMETER_NAME_EXPIRATION_DATE, DateTime.Now.AddDays(30).ToString("d", new CultureInfo("en-US"))),
+							   new XMLParameter("Expiration date", ApplicationLicenses.PARAMETER_NAME_EXPIRATION_DATE, DateTime.Now.AddDays(30).ToShortDateString()),
 							   new XMLParameter("MAC Address", ApplicationLicenses.PARAMETER_MAC_ADDRESS, ""),
 							   new XMLParameter("Call Manager ID", ApplicationLicenses.PARAMETER_CALL_MANAGER_ID, ""),
 							   new XMLParameter("LDAP count", ApplicationLicenses.PARAMETER_NAME_LDAP_COUNT, "1"),
 							   new XMLParameter("Cluster count", ApplicationLicenses.PARAMETER_NAME_CLUSTER_COUNT, "1"),
 							   new XMLParameter("Maintenance contract", ApplicationLicenses.PARAMETER_MAINTENANCE_CONTRACT, ""),
-							   new XMLParameter("Maintenance start date", ApplicationLicenses.PARAMETER_MAINTENANCE_START_DATE, DateTime.Now.ToString("d", new CultureInfo("en-US"))),
-							   new XMLParameter("Maintenance end date", ApplicationLicenses.PARAMETER_MAINTENANCE_END_DATE, DateTime.Now.AddDays(30).ToString("d", new CultureInfo("en-US"))),
+							   new XMLParameter("Maintenance start date", ApplicationLicenses.PARAMETER_MAINTENANCE_START_DATE, DateTime.Now.ToShortDateString()),
+							   new XMLParameter("Maintenance end date", ApplicationLicenses.PARAMETER_MAINTENANCE_END_DATE, DateTime.Now.AddDays(30).ToShortDateString()),
 							   new XMLParameter("Major Application Version", ApplicationLicenses.PARAMETER_MAJOR_APPLICATION_VERSION, "1")
 						   }
 					);

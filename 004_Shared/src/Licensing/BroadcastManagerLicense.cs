@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace Shared.Licensing
 {
 	/// <summary>
@@ -32,14 +30,14 @@ namespace Shared.Licensing
                         new XMLParameter[]
 						   {
 							   new XMLParameter("License ID", ApplicationLicenses.PARAMETER_NAME_LICENSE_ID, System.Guid.NewGuid().ToString()),
-							   new XMLParameter("Date", ApplicationLicenses.PARAMETER_NAME_DATE, System.DateTime.Now.ToString(new CultureInfo("en-US"))),
+							   new XMLParameter("Date", ApplicationLicenses.PARAMETER_NAME_DATE, System.DateTime.Now.ToString()),
 							   new XMLParameter("Customer name", ApplicationLicenses.PARAMETER_NAME_CUSTOMER_NAME, ""),
 							   new XMLParameter("Type", ApplicationLicenses.PARAMETER_NAME_TYPE, ApplicationLicenses.PARAMETER_VALUE_TYPE_EVALUATION),
-							   new XMLParameter("Expiration date", ApplicationLicenses.PARAMETER_NAME_EXPIRATION_DATE, System.DateTime.Now.AddDays(30).ToString("d", new CultureInfo("en-US"))),
+							   new XMLParameter("Expiration date", ApplicationLicenses.PARAMETER_NAME_EXPIRATION_DATE, System.DateTime.Now.AddDays(30).ToShortDateString()),
 							   new XMLParameter("Ports count", PARAMETER_NAME_PORTS_COUNT, "1"),
 							   new XMLParameter("Devices Type", PARAMETER_NAME_DEVICES_TYPE, PARAMETER_VALUE_DEVICES_TYPE_IP_TELEPHONY),
 							   new XMLParameter("Major Application Version", ApplicationLicenses.PARAMETER_MAJOR_APPLICATION_VERSION, "1"),
-							   new XMLParameter("Max Application Release Date", "maxApplicationReleaseDate", System.DateTime.Now.AddDays(30).ToString("d", new CultureInfo("en-US")))
+							   new XMLParameter("Max Application Release Date", "maxApplicationReleaseDate", System.DateTime.Now.AddDays(30).ToShortDateString())
 						   }
 					);
 			}

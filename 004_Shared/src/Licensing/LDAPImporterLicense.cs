@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace Shared.Licensing
 {
 	/// <summary>
@@ -20,7 +18,7 @@ namespace Shared.Licensing
 					new XMLParameter[]
 					{
 						new XMLParameter("License ID","licenseID", System.Guid.NewGuid().ToString()),
-						new XMLParameter("Date","date", System.DateTime.Now.ToString(new CultureInfo("en-US"))),
+						new XMLParameter("Date","date", System.DateTime.Now.ToString()),
 						new XMLParameter("Customer name","customerName",""),
 						new XMLParameter("Source Servers Count",PARAMETER_NAME_SOURCE_SERVER_COUNT,"1")
 					});

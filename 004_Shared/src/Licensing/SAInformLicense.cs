@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace Shared.Licensing
 {
 	/// <summary>
@@ -17,15 +15,15 @@ namespace Shared.Licensing
 					new XMLParameter[]
 					{
 						new XMLParameter("License ID","licenseID", System.Guid.NewGuid().ToString()),
-						new XMLParameter("Date","date", System.DateTime.Now.ToString(new CultureInfo("en-US"))),
+						new XMLParameter("Date","date", System.DateTime.Now.ToString()),
 						new XMLParameter("Customer name","customerName",""),
 						new XMLParameter("Type","Type","Evaluation"),
-						new XMLParameter("Expiration date","expirationDate",System.DateTime.Now.AddDays(30).ToString("d", new CultureInfo("en-US"))),
+						new XMLParameter("Expiration date","expirationDate",System.DateTime.Now.AddDays(30).ToShortDateString()),
 						new XMLParameter("MAC Address","macAddress",""),
 						new XMLParameter("Call Manager ID","callManagerID",""),
 						new XMLParameter("Maintenance contract","maintenanceContract",""),
-						new XMLParameter("Maintenance start date","maintenanceStartDate",System.DateTime.Now.ToString("d", new CultureInfo("en-US"))),
-						new XMLParameter("Maintenance end date","maintenanceEndDate",System.DateTime.Now.AddDays(30).ToString("d", new CultureInfo("en-US"))),
+						new XMLParameter("Maintenance start date","maintenanceStartDate",System.DateTime.Now.ToShortDateString()),
+						new XMLParameter("Maintenance end date","maintenanceEndDate",System.DateTime.Now.AddDays(30).ToShortDateString()),
 						new XMLParameter("Major Application Version","majorApplicationVersion","1")
 					});
 			}

@@ -7,7 +7,8 @@ namespace Shared.Net
 {
 	/// <summary>
 	/// Plain HTTP calls that return the response body. Each call is tried up to retryNumber times
-	/// (at least once); the last failure is thrown.
+	/// (at least once); the last failure is thrown. A server error (HTTP 500) returns its body,
+	/// as a SOAP fault comes with one.
 	/// </summary>
 	public class Http
 	{
@@ -70,8 +71,16 @@ namespace Shared.Net
 						return reader.ReadToEnd();
 					}
 				}
-				catch (WebException)
+				catch (WebException e)
 				{
+					HttpWebResponse error = e.Response as HttpWebResponse;
+					if (error != null && error.StatusCode == HttpStatusCode.InternalServerError)
+					{
+						using (StreamReader reader = new StreamReader(error.GetResponseStream()))
+						{
+							return reader.ReadToEnd();
+						}
+					}
 					if (attempt >= retryNumber)
 					{
 						throw;

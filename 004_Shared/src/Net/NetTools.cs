@@ -86,7 +86,7 @@ namespace Shared.Net
 		private static extern int WNetCancelConnection2(string name, int flags, bool force);
 
 		/// <summary>
-		/// Maps the share to the first free drive letter and returns it, as "Z:".
+		/// Maps the share to the first free drive letter and returns the letter, as "Z".
 		/// </summary>
 		public static string mapNetworkDrive(string share, string userName, string password)
 		{
@@ -106,14 +106,14 @@ namespace Shared.Net
 				{
 					throw new Exception(string.Format("Unable to map {0} (error {1})", share, result));
 				}
-				return drive;
+				return letter.ToString();
 			}
 			throw new Exception("No free drive letter to map " + share);
 		}
 
 		public static void disconnectNetworkDrive(string drive)
 		{
-			WNetCancelConnection2(drive, 0, true);
+			WNetCancelConnection2(drive + ":", 0, true);
 		}
 
 		#endregion
