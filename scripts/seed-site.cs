@@ -48,7 +48,7 @@ if (CUCMSiteDetailsDb.get(new System.Data.SqlClient.SqlParameter("@clusterNumber
 	CUCMSiteDetailsDb.insertCUCMSiteDetails("127.0.0.1", Environment.GetEnvironmentVariable("CM_USER"), Environment.GetEnvironmentVariable("CM_PASSWORD"), "", "", "", "", 1, 10, Guid.NewGuid(), "Cluster 1");
 	Console.WriteLine("CallManager: cluster 1 is the stand-in on 127.0.0.1, version 10");
 }
-// DATA_SOURCE (activeDirectory or ciscoDirectory) sets where users come from; activeDirectory imports them now.
+// DATA_SOURCE (activeDirectory, ciscoDirectory or sqlServer) sets where users come from; activeDirectory imports them now.
 if (Environment.GetEnvironmentVariable("DATA_SOURCE") != null)
 {
 	Configuration.dataSourceType = Environment.GetEnvironmentVariable("DATA_SOURCE");

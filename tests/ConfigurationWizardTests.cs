@@ -163,6 +163,34 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SqlServerPathMakesTheUsersViewOverTheSourceTableAndTheSiteServesItsUsers()
+		{
+			string source = DBTools.getSSPIConnectionString(Site.SqlServer, "HRSource", 30);
+			if (!Shared.Setup.DbConfig.databaseExists(Configuration.masterConnectionString, "HRSource"))
+			{
+				DBTools.executeNonQuery(Configuration.masterConnectionString, "create database HRSource");
+			}
+			DBTools.executeNonQuery(source, "if exists (select * from sysobjects where name = 'Employees') drop table Employees");
+			DBTools.executeNonQuery(source, "create table Employees (EmployeeID int, GivenName nvarchar(50), Surname nvarchar(50), Extension nvarchar(20)); " +
+				"insert into Employees values (1, 'Ann', 'Kane', '4001'); insert into Employees values (2, 'Bo', 'Karlsson', '4002'); insert into Employees values (3, 'Chiyo', 'Kato', '4003')");
+			Configuration.dataSourceType = Configuration.DATASOURCE_TYPE_SQL;
+			Configuration.sqlPassword = Environment.GetEnvironmentVariable("SA_PASSWORD");
+			Configuration.sqlSourceDB = "";
+
+			install();
+			Main_.dataSourceTypeForm.Show();
+			TemplateNew page = next(Main_.dataSourceTypeForm);
+			Assert.Same(Main_.sqlSelectDataSourceForm, page);
+			page = next(page, "sqlDatabaseName", "HRSource", "sqlTableViewName", "Employees");
+			Assert.Same(Main_.sqlSelectColumnsForm, page);
+			page = next(page, "idColumn", "EmployeeID", "firstNameColumn", "GivenName", "lastNameColumn", "Surname", "officePhoneColumn", "Extension", "filterColumn", Configuration.NO_OTHER_FILTER);
+			Assert.Same(Main_.callManagerInfoForm, page);
+
+			Utils.refreshCMData(true, false);
+			Assert.Equal(new[] { "Kane, Ann", "Karlsson, Bo", "Kato, Chiyo" }, users(Site.get("PhonePages/AppGalmetra.aspx?name=SEP001122334455&p2=Ka")));
+		}
+
+		[Fact]
 		public void LicenceSelectionRefusesAFileThatTheLicenceCheckRefuses()
 		{
 			string file = Path.GetTempFileName();

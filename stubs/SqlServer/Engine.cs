@@ -18,7 +18,8 @@ namespace SqlServerStandIn
 	/// <summary>
 	/// The current database of a session. Text columns compare without case, like SQL Server's
 	/// default collation; uniqueidentifier values are kept as upper-case text, datetime as
-	/// 'yyyy-MM-dd HH:mm:ss.fff', bit as 0/1; stored procedures are kept by name in __procs.
+	/// 'yyyy-MM-dd HH:mm:ss.fff', bit as 0/1; stored procedures are kept by name in __procs, and
+	/// views over another database's tables in __views.
 	/// </summary>
 	class Engine : IDisposable
 	{
@@ -29,6 +30,9 @@ namespace SqlServerStandIn
 		bool InRpc;
 		/// <summary>SET NO_BROWSETABLE ON (a client asking for key columns): result sets say which columns are keys.</summary>
 		bool Browse;
+		/// <summary>Counts the changes to __views; a session that has made fewer makes its views again.</summary>
+		static int ViewsMade;
+		int viewsMade;
 		Dictionary<string, (long id, string type)> catalog = new Dictionary<string, (long, string)>(StringComparer.OrdinalIgnoreCase);
 
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -75,6 +79,7 @@ namespace SqlServerStandIn
 			string file = FileOf(name);
 			Name = name.Equals("master", StringComparison.OrdinalIgnoreCase) ? "master" : Path.GetFileNameWithoutExtension(file);
 			C = Connect(file);
+			viewsMade = -1;
 			C.CreateFunction("object_id", (string n) => catalog.TryGetValue(Unquote(n), out var o) ? o.id : (long?)null);
 			C.CreateFunction("objectproperty", (long? id, string property) =>
 			{
@@ -264,13 +269,8 @@ namespace SqlServerStandIn
 						if (what == "database") CreateDatabase(Unquote(s[2]));
 						else if (what == "proc" || what == "procedure") CreateProcedure(t, verb == "alter");
 						else if (what == "table") Query(CreateTable(t), new HashSet<string>(), p, verb);
-						else
-						{
-							if (verb == "alter") Do("drop view if exists " + Quote(ObjectName(s, 2)));
-							t = t.Where(x => !Regex.IsMatch(x, "^(non)?clustered$", RegexOptions.IgnoreCase)).ToList();
-							if (verb == "alter") t[t.FindIndex(x => x.Equals("alter", StringComparison.OrdinalIgnoreCase))] = "create";
-							Query(t, p, verb);
-						}
+						else if (what == "view") CreateView(t, s, p, verb == "alter");
+						else Query(t.Where(x => !Regex.IsMatch(x, "^(non)?clustered$", RegexOptions.IgnoreCase)).ToList(), p, verb);
 						break;
 					case "drop":
 						if (what == "database") DropDatabase(Unquote(s[2]));
@@ -348,6 +348,7 @@ namespace SqlServerStandIn
 
 		SqliteCommand Prepare(string sql, HashSet<string> used, Dictionary<string, object> p)
 		{
+			Views();
 			if (CatalogNames.IsMatch(sql)) RefreshCatalog();
 			var cmd = C.CreateCommand();
 			cmd.CommandText = sql;
@@ -522,6 +523,127 @@ namespace SqlServerStandIn
 			}
 			Do("insert or replace into __procs values (@a, @b, @c)", name, string.Join("\n", lines), string.Concat(t.Skip(body + 1)));
 			Done(0, 0, false);
+		}
+
+		/// <summary>
+		/// CREATE or ALTER VIEW name AS select. SQLite stores no view over another database, so such
+		/// a view is kept by name in __views and each session makes it as a temporary view. The old
+		/// view is dropped only once the new one reads.
+		/// </summary>
+		void CreateView(List<string> t, List<string> s, Dictionary<string, object> p, bool alter)
+		{
+			string name = ObjectName(s, 2);
+			var body = t.Skip(t.FindIndex(x => x.Equals("as", StringComparison.OrdinalIgnoreCase)) + 1).ToList();
+			Views();
+			bool other = Attach(body);
+			Do("savepoint view");
+			try
+			{
+				if (alter) Do("drop view if exists main." + Quote(name));
+				if (Count("select count(*) from sqlite_master where name = '__views'") > 0) Do("delete from __views where name = @a", name);
+				if (other)
+				{
+					Do("create table if not exists __views (name text primary key collate nocase, body text)");
+					Do("insert into __views values (@a, @b)", name, string.Concat(body));
+					MakeView(name, body);
+					Done(0, 0, false);
+				}
+				else
+				{
+					Do("drop view if exists temp." + Quote(name));
+					if (alter) t[t.FindIndex(x => x.Equals("alter", StringComparison.OrdinalIgnoreCase))] = "create";
+					Query(t, p, "create");
+				}
+				Do("release view");
+			}
+			catch (Exception)
+			{
+				Do("rollback to view");
+				Do("release view");
+				throw;
+			}
+			Interlocked.Increment(ref ViewsMade);
+		}
+
+		/// <summary>
+		/// Attaches each other database that t names before a '.'; true when there is one.
+		/// </summary>
+		bool Attach(List<string> t)
+		{
+			bool other = false;
+			for (int i = 0; i < t.Count; i++)
+			{
+				if (Blank(t[i]) || Next(t, i) >= t.Count || t[Next(t, i)] != ".") continue;
+				string database = Unquote(t[i]);
+				if (database.Equals(Name, StringComparison.OrdinalIgnoreCase) || database.Equals("master", StringComparison.OrdinalIgnoreCase) || !File.Exists(FileOf(database))) continue;
+				other = true;
+				if (Count("select count(*) from pragma_database_list where name = @a", database) == 0) Do("attach database @a as " + Quote(database), FileOf(database));
+			}
+			return other;
+		}
+
+		/// <summary>
+		/// The view as a temporary one of this session; reading it checks that it can run.
+		/// </summary>
+		void MakeView(string name, List<string> body)
+		{
+			Do("drop view if exists temp." + Quote(name));
+			Do("create temp view " + Quote(name) + " as " + Rewrite(body, new HashSet<string>()));
+			Do("select * from temp." + Quote(name) + " limit 0");
+		}
+
+		/// <summary>
+		/// Makes the views of __views again when they changed since this session made them; one
+		/// that can't run is left out, so that reading it fails. A stored view can't read a
+		/// temporary one, so the views of this database over them are made temporary too.
+		/// </summary>
+		void Views()
+		{
+			int changes = ViewsMade;
+			if (viewsMade == changes) return;
+			viewsMade = changes;
+			var views = new List<(string, string)>();
+			if (Count("select count(*) from sqlite_master where name = '__views'") > 0)
+			{
+				using var r = Command("select name, body from __views").ExecuteReader();
+				while (r.Read()) views.Add((r.GetString(0), r.GetString(1)));
+			}
+			using (var r = Command("select name from temp.sqlite_master where type = 'view'").ExecuteReader())
+			{
+				while (r.Read()) views.Add((r.GetString(0), null));
+			}
+			foreach (var (name, body) in views.OrderBy(v => v.Item2 != null))
+			{
+				if (body == null) Do("drop view if exists temp." + Quote(name));
+				else
+				{
+					try
+					{
+						var t = Lex(body);
+						Attach(t);
+						MakeView(name, t);
+					}
+					catch (Exception)
+					{
+						Do("drop view if exists temp." + Quote(name));
+					}
+				}
+			}
+			var made = new HashSet<string>(views.Where(v => v.Item2 != null).Select(v => v.Item1), StringComparer.OrdinalIgnoreCase);
+			var stored = new List<(string, string)>();
+			using (var r = Command("select name, sql from sqlite_master where type = 'view'").ExecuteReader())
+			{
+				while (r.Read()) stored.Add((r.GetString(0), r.GetString(1)));
+			}
+			for (int before = -1; before != made.Count; )
+			{
+				before = made.Count;
+				foreach (var (name, sql) in stored.Where(v => !made.Contains(v.Item1) && Lex(v.Item2).Any(x => made.Contains(Unquote(x)))))
+				{
+					Do(Regex.Replace(sql, @"^\s*create\s+view", "create temp view", RegexOptions.IgnoreCase));
+					made.Add(name);
+				}
+			}
 		}
 
 		/// <summary>
