@@ -48,6 +48,11 @@ if (CUCMSiteDetailsDb.get(new System.Data.SqlClient.SqlParameter("@clusterNumber
 	CUCMSiteDetailsDb.insertCUCMSiteDetails("127.0.0.1", Environment.GetEnvironmentVariable("CM_USER"), Environment.GetEnvironmentVariable("CM_PASSWORD"), "", "", "", "", 1, 10, Guid.NewGuid(), "Cluster 1");
 	Console.WriteLine("CallManager: cluster 1 is the stand-in on 127.0.0.1, version 10");
 }
+// Its address, as the wizard's CallManager page sets it.
+if (Configuration.callManagerAddress == "")
+{
+	Configuration.callManagerAddress = "127.0.0.1";
+}
 // DATA_SOURCE (activeDirectory, ciscoDirectory or sqlServer) sets where users come from; activeDirectory imports them now.
 if (Environment.GetEnvironmentVariable("DATA_SOURCE") != null)
 {

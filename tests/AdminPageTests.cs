@@ -199,6 +199,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PostInstallLinksReachTheirServers()
+		{
+			Browser browser = new Browser();
+			browser.signIn(Configuration.cmNtAdminUser, adminPassword);
+			MatchCollection links = Regex.Matches(browser.get("Post-Install.aspx"), "<li><a href=\"([^\"]*)\"");
+			Assert.Equal(4, links.Count);
+			Assert.StartsWith("https://127.0.0.1:8443/ccmadmin/", links[0].Groups[1].Value);
+			foreach (Match link in links)
+			{
+				// An answer of the server, whatever its status, and not a refused connection.
+				WebException error = Record.Exception(() => new WebClient().DownloadData(HttpUtility.HtmlDecode(link.Groups[1].Value))) as WebException;
+				Assert.True(error == null || error.Response != null, link.Groups[1].Value);
+			}
+		}
+
+		[Fact]
 		public void WebDirectoryListsUsersShowsDetailsAndPhotoAndRewritesNumbersForAnotherCluster()
 		{
 			Guid withPhoto = Guid.NewGuid(), without = Guid.NewGuid();
@@ -229,12 +245,20 @@ namespace Tests
 				Configuration.reduceDigits1 = 4;
 				Assert.Contains("770123", browser.get("DirectoryOnlyBrowser.aspx?clusterNumber=2"));
 				Assert.Contains("+44 20 7946 0123", browser.get("DirectoryOnlyBrowser.aspx?clusterNumber=1"));
+
+				// Without a filter column there is no site code: the office prefix alone is added.
+				Configuration.filterColumn = Configuration.NO_OTHER_FILTER;
+				Configuration.useCrossClusterPrefixing1 = false;
+				Configuration.reduceDigits1 = 0;
+				Configuration.officePhoneTransformPattern = "9";
+				Assert.Contains("9555", browser.get("DirectoryOnlyBrowser.aspx?clusterNumber=2"));
 			}
 			finally
 			{
 				Configuration.filterColumn = filterColumn;
 				Configuration.useCrossClusterPrefixing1 = false;
 				Configuration.reduceDigits1 = 0;
+				Configuration.officePhoneTransformPattern = "";
 				DBTools.executeNonQuery(Configuration.connectionString, "delete from CUCMSiteDetails where siteCode = 'LON'; delete from LdapUsers where user_guid in (@a, @b)",
 					new SqlParameter("@a", withPhoto), new SqlParameter("@b", without));
 			}

@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Web;
 using System.Xml;
 using App_Galmetra;
 using App_Galmetra.DataModel;
@@ -246,6 +247,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void UserMenuShowsTheDetailsKeyWithTheLabelSavedOnTheSettingsPage()
+		{
+			string label = Configuration.detailsSoftKeyLabel;
+			Guid user = addUser("Olga", unique, "4021", "");
+			try
+			{
+				Browser browser = new Browser();
+				browser.signIn(Configuration.cmNtAdminUser, Environment.GetEnvironmentVariable("ADMIN_PASSWORD") ?? "admin");
+				browser.get("Services.aspx");
+				browser.post("Services.aspx", "saveSoftKeysButton", null, "detailsSoftKeyText=Info");
+				Assert.NotNull(xml(userMenuUrl(user)).SelectSingleNode("SoftKeyItem[Name='Info']"));
+			}
+			finally
+			{
+				Configuration.detailsSoftKeyLabel = label;
+			}
+		}
+
+		[Fact]
 		public void CustomDirectoryListsItsRowsAndOneRowsNumbers()
 		{
 			int[] rowIDs;
@@ -262,6 +282,29 @@ namespace Tests
 			Assert.Equal("Workshop", numbers["Title"].InnerText);
 			Assert.Equal(new[] { "Office", "Mobile" }, texts(numbers, "DirectoryEntry/Name"));
 			Assert.Equal(new[] { "200", "0170 55" }, texts(numbers, "DirectoryEntry/Telephone"));
+		}
+
+		[Fact]
+		public void ServiceListsACustomDirectoryWithoutSearchFieldWithLinksToTheRequestsHost()
+		{
+			int[] rowIDs;
+			int id = addDirectory(unique + " Plain", out rowIDs, "Workshop|200|");
+			DataTable fields = DirectoryFieldDb.getDirectoryFields(new SqlParameter("@directoryID", id));
+			DirectoryFieldDb.update((int)fields.Select("fieldNumber = 1")[0]["id"], id, "Name", DirectoryFieldDb.FIELD_TYPE_TEXT, DirectoryFieldDb.DIRECTORY_LIST_ROLE_ENTRY_NAME, DirectoryFieldDb.SEARCH_FIELD_ROLE_NONE);
+
+			// The list that AppGalmetraService.aspx answers with, on its request, behind its licence
+			// check (which no page of this process has passed, so AppGalmetra.aspx has run on none).
+			HttpContext.Current = new HttpContext(new HttpRequest("", Site.BaseUrl + "PhonePages/AppGalmetraService.aspx", "name=" + device + "&dID=" + id + "&pred=0"), new HttpResponse(new StringWriter()));
+			try
+			{
+				XmlDocument list = new XmlDocument();
+				list.LoadXml(AppGalmetra.getAppGalmetraDirectory("", "", "", device, 1, id, TenantDb.NO_TENANT, "", 0, 0, "").toXML());
+				Assert.Equal(plain(CustomDirNumberList.getUrl(Host, id, rowIDs[0])), list.SelectSingleNode("CiscoIPPhoneMenu/MenuItem/URL").InnerText);
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
 		}
 
 		[Fact]

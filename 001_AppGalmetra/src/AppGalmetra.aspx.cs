@@ -149,6 +149,8 @@ using System.Data.SqlTypes;
 		                                                      string ou, int local, int country, string site )		
 		{
 			int noPages = 0;
+			// The request's host, also where another page (AppGalmetraService) builds the list.
+			host = System.Web.HttpContext.Current.Request.Url.Authority;
  
 			if (directoryID == 0)
 				return createCorporateDirectory( searchPattern1, searchPattern2, searchPattern3,

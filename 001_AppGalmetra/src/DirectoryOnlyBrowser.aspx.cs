@@ -150,12 +150,14 @@ namespace App_Galmetra
                         else
                         {
                             string prefix = "";
+                            // With no filter column (none set, or NO_OTHER_FILTER) there is no site code, so no site prefix.
+                            bool siteCode = Configuration.filterColumn.Trim() != "" && Configuration.filterColumn != Configuration.NO_OTHER_FILTER;
                             App_Galmetra.DataModel.CUCMSiteDetailsDs.CUCMSiteDetailsDataTable cscdt = CUCMSiteDetailsDb.get(new SqlParameter[]
                                     {
-                                        new SqlParameter("@siteCode", row[Configuration.filterColumn].ToString())
+                                        new SqlParameter("@siteCode", siteCode ? row[Configuration.filterColumn].ToString() : "")
                                     });
 
-                            if (cscdt.Count > 0)
+                            if (siteCode && cscdt.Count > 0)
                             {
                                 prefix = cscdt[0].prefix;
                             }

@@ -108,7 +108,7 @@ namespace App_Galmetra
             PhoneCapabilities caps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(modelNumber, PhoneType.PhoneTypeCisco));
             if (Configuration.showDetailsSoftKey && caps.canDisplayPNGImage)
             {
-                string menuCaption = "Details";
+                string menuCaption = Configuration.detailsSoftKeyLabel;
                 if (!Configuration.showDetailsCardBeforePhotoOnly)
                 {
                     menuCaption = "Photo";
