@@ -22,6 +22,13 @@ if (key.GetValue("Path") == null)
 	Configuration.otherPhoneColumn = "homePhone";
 	Console.WriteLine("settings: seeded, Path " + site);
 }
+// The troubleshooting report's uploads go to the FTP stand-in that start-site starts.
+if (key.GetValue("ftpServerIP") == null)
+{
+	Configuration.ftpServerIP = "127.0.0.1:2121";
+	Configuration.ftpUserID = Environment.GetEnvironmentVariable("FTP_USER");
+	Configuration.ftpPassword = Environment.GetEnvironmentVariable("FTP_PASSWORD");
+}
 key.Close();
 if (!DbConfig.databaseExists(Configuration.masterConnectionString, Configuration.sqlDatabase))
 {

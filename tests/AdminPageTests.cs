@@ -4,6 +4,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -195,6 +197,39 @@ namespace Tests
 			finally
 			{
 				Configuration.cmAdminPassword = axlPassword;
+			}
+		}
+
+		[Fact]
+		public void TroubleshootingReportIsUploadedWithLogsLicenceAndBackupAndMailed()
+		{
+			// A licence that the check refuses but that names the customer.
+			string licence = Path.Combine(Configuration.path, "MeldaLor.license"), smtp = Configuration.smptServer, mark = Guid.NewGuid().ToString();
+			File.WriteAllText(licence, "<license applicationName=\"App-Galmetra\" authenticationKey=\"1 2 3 4 5 6 7 8\"><parameter label=\"Customer name\" name=\"customerName\" value=\"Galmetra Test\"/>" +
+				"<parameter label=\"Maintenance end date\" name=\"maintenanceEndDate\" value=\"1/31/2027\"/></license>");
+			Configuration.smptServer = "127.0.0.1:2525";
+			try
+			{
+				Browser browser = new Browser();
+				browser.signIn(Configuration.cmNtAdminUser, adminPassword);
+				browser.get("Support.aspx");
+				Assert.Contains("The report has been sent to MeldaLor Support.", browser.post("Support.aspx", "prepareReportButton", null, "report=" + mark, "email=admin@galmetra.test", "phoneNumber=555 0100", "dbBackupCheckBox=on"));
+				string zip = new DirectoryInfo(Path.Combine(Site.Root, ".run/ftp")).GetFiles("*Galmetra Test.zip").OrderBy(file => file.LastWriteTime).Last().FullName;
+				using (ZipArchive archive = ZipFile.OpenRead(zip))
+				{
+					Assert.Equal(new[] { "App-Galmetra.bak", "Log.txt", "MeldaLor.license", "reportDescription.txt" }, archive.Entries.Select(entry => Path.GetFileName(entry.FullName.Replace('\\', '/'))).Where(name => !name.StartsWith("[")).OrderBy(name => name, StringComparer.Ordinal));
+					using (StreamReader description = new StreamReader(archive.Entries.Single(entry => entry.FullName.EndsWith("reportDescription.txt")).Open()))
+					{
+						Assert.Contains(mark, description.ReadToEnd());
+					}
+				}
+				string mail = new DirectoryInfo(Path.Combine(Site.Root, ".run/mail/new")).GetFiles().Select(file => File.ReadAllText(file.FullName)).Single(text => text.Contains(mark));
+				Assert.Contains("To: " + Configuration.reportEmail, mail);
+			}
+			finally
+			{
+				File.Delete(licence);
+				Configuration.smptServer = smtp;
 			}
 		}
 

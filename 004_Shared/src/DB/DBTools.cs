@@ -411,14 +411,18 @@ namespace Shared.DB
             // The directory part is everything before the last backslash; a path without one makes
             // Substring throw.
             DirectoryInfo dinfo     = Directory.CreateDirectory( backupFileName.Substring( 0, backupFileName.LastIndexOf( "\\")));
-            DirectorySecurity dSec  = dinfo.GetAccessControl();
-            dSec.AddAccessRule(     new FileSystemAccessRule(
-                                            "Everyone",
-                                            FileSystemRights.Modify,
-                                            AccessControlType.Allow)
-                                   );
+            // Folder permissions exist on Windows only.
+            if ( Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                DirectorySecurity dSec  = dinfo.GetAccessControl();
+                dSec.AddAccessRule(     new FileSystemAccessRule(
+                                                "Everyone",
+                                                FileSystemRights.Modify,
+                                                AccessControlType.Allow)
+                                       );
 
-            dinfo.SetAccessControl( dSec);
+                dinfo.SetAccessControl( dSec);
+            }
 
             // An existing file is deleted first so the backup does not append another backup set
             // to it.
