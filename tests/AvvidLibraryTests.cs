@@ -12,7 +12,6 @@ using App_Galmetra;
 using AVVID;
 using AVVID.AXL;
 using AVVID.CallManager;
-using AVVID.Groups;
 using AVVID.PhoneControl;
 using AVVID.Utils;
 using AVVID.XML;
