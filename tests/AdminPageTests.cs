@@ -132,7 +132,7 @@ namespace Tests
 		/// <summary>
 		/// The administrator's password that scripts/start-site seeds.
 		/// </summary>
-		static readonly string adminPassword = Environment.GetEnvironmentVariable("ADMIN_PASSWORD") ?? "admin";
+		internal static readonly string adminPassword = Environment.GetEnvironmentVariable("ADMIN_PASSWORD") ?? "admin";
 		const string LicenceError = "MeldaLor.license";
 
 		public AdminPageTests()

@@ -254,7 +254,7 @@ namespace Tests
 			try
 			{
 				Browser browser = new Browser();
-				browser.signIn(Configuration.cmNtAdminUser, Environment.GetEnvironmentVariable("ADMIN_PASSWORD") ?? "admin");
+				browser.signIn(Configuration.cmNtAdminUser, AdminPageTests.adminPassword);
 				browser.get("Services.aspx");
 				browser.post("Services.aspx", "saveSoftKeysButton", null, "detailsSoftKeyText=Info");
 				Assert.NotNull(xml(userMenuUrl(user)).SelectSingleNode("SoftKeyItem[Name='Info']"));

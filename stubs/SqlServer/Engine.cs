@@ -110,7 +110,7 @@ namespace SqlServerStandIn
 			{
 				while (r.Read()) catalog[r.GetString(1)] = (r.GetInt64(0), r.GetString(2) == "table" ? "U" : "V");
 			}
-			if (HasProcedures())
+			if (HasTable("__procs"))
 			{
 				using (var r = Command("select rowid, name from __procs").ExecuteReader())
 				{
@@ -165,7 +165,7 @@ namespace SqlServerStandIn
 			return (long)cmd.ExecuteScalar();
 		}
 
-		bool HasProcedures() { return Count("select count(*) from sqlite_master where name = '__procs'") > 0; }
+		bool HasTable(string name) { return Count("select count(*) from sqlite_master where name = @a", name) > 0; }
 
 		#endregion
 
@@ -276,14 +276,14 @@ namespace SqlServerStandIn
 						if (what == "database") DropDatabase(Unquote(s[2]));
 						else if (what == "proc" || what == "procedure")
 						{
-							if (HasProcedures()) Do("delete from __procs where name = @a", ObjectName(s, 2));
+							if (HasTable("__procs")) Do("delete from __procs where name = @a", ObjectName(s, 2));
 							Done(0, 0, false);
 						}
 						else Query(t, p, verb);
 						break;
 					case "truncate":
 						Query("delete from " + Quote(ObjectName(s, 2)), new HashSet<string>(), p, "delete");
-						if (Count("select count(*) from sqlite_master where name = 'sqlite_sequence'") > 0)
+						if (HasTable("sqlite_sequence"))
 						{
 							Do("delete from sqlite_sequence where name = @a", ObjectName(s, 2));
 						}
@@ -540,7 +540,7 @@ namespace SqlServerStandIn
 			try
 			{
 				if (alter) Do("drop view if exists main." + Quote(name));
-				if (Count("select count(*) from sqlite_master where name = '__views'") > 0) Do("delete from __views where name = @a", name);
+				if (HasTable("__views")) Do("delete from __views where name = @a", name);
 				if (other)
 				{
 					Do("create table if not exists __views (name text primary key collate nocase, body text)");
@@ -603,7 +603,7 @@ namespace SqlServerStandIn
 			if (viewsMade == changes) return;
 			viewsMade = changes;
 			var views = new List<(string, string)>();
-			if (Count("select count(*) from sqlite_master where name = '__views'") > 0)
+			if (HasTable("__views"))
 			{
 				using var r = Command("select name, body from __views").ExecuteReader();
 				while (r.Read()) views.Add((r.GetString(0), r.GetString(1)));
@@ -630,6 +630,7 @@ namespace SqlServerStandIn
 				}
 			}
 			var made = new HashSet<string>(views.Where(v => v.Item2 != null).Select(v => v.Item1), StringComparer.OrdinalIgnoreCase);
+			if (made.Count == 0) return;
 			var stored = new List<(string, string)>();
 			using (var r = Command("select name, sql from sqlite_master where type = 'view'").ExecuteReader())
 			{
@@ -681,7 +682,7 @@ namespace SqlServerStandIn
 		void Call(string name, List<(string name, object value)> args)
 		{
 			object[] proc = null;
-			if (HasProcedures())
+			if (HasTable("__procs"))
 			{
 				using var r = Command("select params, body from __procs where name = @a", name).ExecuteReader();
 				if (r.Read()) proc = new object[] { r.GetString(0), r.GetString(1) };
