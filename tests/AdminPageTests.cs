@@ -170,6 +170,9 @@ namespace Tests
 				Assert.Equal(!predictive, Configuration.usePredictiveDirectory);
 				browser.post("Services.aspx", "webSiteMinErrorLevel", null, "webSiteMinErrorLevel=Warning");
 				Assert.Equal(Shared.Logging.LogSeverity.Warning, Configuration.siteLogSeverity);
+				// Change with both password boxes left empty keeps the password.
+				Assert.Contains("Type the new password", browser.post("Services.aspx", "updateTextButton", null, "newPassword=", "newPassword2="));
+				Assert.Contains("<h3>Custom Directories</h3>", new Browser().signIn(Configuration.cmNtAdminUser, adminPassword));
 			}
 			finally
 			{
@@ -324,6 +327,8 @@ namespace Tests
 
 				// The tenant's login signs in on the web site, as a user without the admin pages.
 				SecurityDb.updateTenantUser(name, FormsAuthentication.HashPasswordForStoringInConfigFile("tenant-pw", "SHA1"), tenant);
+				// A name already taken is refused, and the tenant keeps its login.
+				Assert.Throws<Exception>(() => SecurityDb.updateTenantUser(Configuration.cmNtAdminUser, "", tenant));
 				Browser browser = new Browser();
 				Assert.Contains("<h3>Custom Directories</h3>", browser.signIn(name, "tenant-pw"));
 				Assert.DoesNotContain("<h3>Tenants</h3>", browser.get("Tenants.aspx"));

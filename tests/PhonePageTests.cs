@@ -12,6 +12,7 @@ using System.Web;
 using System.Xml;
 using App_Galmetra;
 using App_Galmetra.DataModel;
+using Shared.DB;
 using Xunit;
 
 namespace Tests
@@ -247,6 +248,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SearchWithinAnOuListsThatOusUsersOnly()
+		{
+			Guid sales = addUser("Sam", unique + "a", "4101", "");
+			addUser("Sue", unique + "b", "4102", "");
+			DBTools.executeNonQuery(Configuration.connectionString, "update LdapUsers set dn = @dn where user_guid = @user",
+				new SqlParameter("@dn", "CN=Sam,OU=Sales,DC=galmetra,DC=test"), new SqlParameter("@user", sales));
+			string dataSourceType = Configuration.dataSourceType;
+			bool siteCodeIsOU = Configuration.siteCodeIsOU;
+			Configuration.dataSourceType = Configuration.DATASOURCE_TYPE_AD;
+			Configuration.siteCodeIsOU = true;
+			try
+			{
+				Assert.Equal(userMenuUrl(sales), redirect(AppGalmetra.getUrl(Host, "", unique, "", 1, 0, device, "", "Sales", 0, 0, "")), true);
+			}
+			finally
+			{
+				Configuration.dataSourceType = dataSourceType;
+				Configuration.siteCodeIsOU = siteCodeIsOU;
+			}
+		}
+
+		[Fact]
 		public void UserMenuShowsTheDetailsKeyWithTheLabelSavedOnTheSettingsPage()
 		{
 			string label = Configuration.detailsSoftKeyLabel;
@@ -325,6 +348,9 @@ namespace Tests
 			Assert.Equal("Press Exit for user nums.", card["Prompt"].InnerText);
 			Assert.Equal(plain(DisplayContactCard.getContactCardURL(Host, user.ToString(), device, true, "4021", "5550142", "")), card["URL"].InnerText);
 			Assert.Equal(new[] { "Update", "Photo", "Exit" }, texts(card, "SoftKeyItem/Name"));
+			// A number left out of the next request is not taken from this one.
+			Assert.Equal(plain(DisplayContactCard.getContactCardURL(Host, user.ToString(), device, true, "4021", "", "")),
+				xml(Site.BaseUrl + "GetContactCard.aspx?dn=" + user + "&name=" + device + "&details=True&n1=4021")["URL"].InnerText);
 			using (Bitmap image = png(card["URL"].InnerText))
 			{
 				Assert.Equal(new Size(298, 156), image.Size);

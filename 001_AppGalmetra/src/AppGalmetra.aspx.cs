@@ -11,7 +11,7 @@ using System.Data.SqlTypes;
 	
 	/// <summary>
 	/// Builds the paged XML directory menus for the IP phone. The static fields hold per-request
-	/// values, so concurrent requests can overwrite each other's host, prefix and device name.
+	/// values, one copy per thread, so concurrent requests keep their own host, prefix and device name.
 	/// </summary>
 	public class AppGalmetra : System.Web.UI.Page
 	{	 
@@ -19,8 +19,11 @@ using System.Data.SqlTypes;
 		/// Dialing prefix for the entry being rendered. It is reset per row in
 		/// createCorporateDirectory and read again by getSoftKeys and getSitesDirectory.
 		/// </summary>
+		[ThreadStatic]
 		private static string prefix = "";
+		[ThreadStatic]
 		private static string deviceName = "";	
+		[ThreadStatic]
 		private static string host = "";
 	
 		/// <summary>
@@ -133,6 +136,10 @@ using System.Data.SqlTypes;
 								pageNumber, directoryID, tenantID, ou, local, country, site));
 
 			}
+			catch (System.Threading.ThreadAbortException)
+			{
+				// Response.Redirect to a single user's menu ends the request this way; no error.
+			}
 			catch 
 			(Exception ex)
 			{
@@ -231,17 +238,16 @@ using System.Data.SqlTypes;
 
 			for ( int i=intStart; (i < v.Count && i < intEnd); i++)
 			{
-				// The prefix is cleared per row so one entry's prefix cannot carry over to the
-				// next.
+				// The prefix and location are cleared per row so one entry's values cannot carry
+				// over to the next.
 				prefix = "";
+				locationToDisplay = "";
 				
 				string firstName = PhoneUtils.phoneEncodeXML( v[i]["FirstName"].ToString() );
 				string lastName = PhoneUtils.phoneEncodeXML( v[i]["LastName"].ToString() );
 				string siteCodeFilter = PhoneUtils.phoneEncodeXML( v[i]["filter"].ToString() );
 
 				DataModel.CUCMSiteDetailsDs.CUCMSiteDetailsDataTable dtCucmSite = CUCMSiteDetailsDb.get(new SqlParameter("@siteCode", siteCodeFilter));
-				// locationToDisplay is not reset per row, so a row with no site details shows the
-				// previous row's location.
 				if (Configuration.showLocationDetails && dtCucmSite.Rows.Count != 0)
 					locationToDisplay = dtCucmSite[0].location;
 
@@ -260,9 +266,9 @@ using System.Data.SqlTypes;
 							if (callerClusterNumber != dtDevice[0].clusterNumber) 
 							{
 								dtCucmSite = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", dtDevice[0].clusterNumber));
-								// This assumes site details exist for the callee's cluster; an
-								// empty table throws here.
-								prefix = dtCucmSite[0].prefix;
+								// A cluster without site details has no prefix.
+								if (dtCucmSite.Count != 0)
+									prefix = dtCucmSite[0].prefix;
 							}
 							Configuration.logger.LogDebug(string.Format("Prefixing: callerPhone: {0}, callerCluster = {1}, destCluster = {2}, prefix = {3}", deviceName, callerClusterNumber.ToString(), dtDevice[0].clusterNumber.ToString(), prefix.ToString()));
 						}

@@ -20,7 +20,7 @@ namespace App_Galmetra
 		/// <summary>
 		/// Static field, so it is shared across concurrent requests.
 		/// </summary>
-		static private string host="";
+		private string host="";
 
 		/// <summary>
 		/// Resolves the phone's tenant and site with the same rules as AppGalmetra, then writes the

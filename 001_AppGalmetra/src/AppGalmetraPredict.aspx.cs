@@ -124,6 +124,10 @@ namespace App_Galmetra
                     Utils.writeXMLToPhone(createPredictiveDirectory(deviceName, directoryID, filter, tenantID, pageNumber, local, country, ou, site));
                 }
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                // Response.Redirect to a single user's menu ends the request this way; no error.
+            }
             catch (Exception error)
             {
                 Utils.handlePhoneError(error);
@@ -304,7 +308,7 @@ namespace App_Galmetra
         /// <returns></returns>
         private CiscoIPPhoneMenu getCorporateDirectoryPredictive(string deviceName, int directoryID, SqlInt32 tenantID, string filter, int currentNumUsers, string filterText, string ou, int local, int country, string site)
         {
-            for (int i = 0; i < 9 - filterText.Length; i++)
+            for (int i = filterText.Length; i < 9; i++)
             {
                 filterText += "-"; //filterText when directory is Site Codes is a single digit and the title gets confusing without padding
             }
@@ -562,7 +566,8 @@ namespace App_Galmetra
                             if (clusterNumber != destDevices[0].clusterNumber)
                             {
                                 user = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", destDevices[0].clusterNumber));
-                                prefix = user[0].prefix;
+                                if (user.Count != 0)
+                                    prefix = user[0].prefix;
                             }
 
                             Configuration.logger.LogDebug(String.Format("Prefixing: callerCluster = {0}, destCluster = {1}, prefix = {2}",

@@ -276,10 +276,9 @@ namespace App_Galmetra
             if (devices.Count > 0)
             {
                 Configuration.logger.LogDebug(string.Format("Got device with name {0}", deviceName));
-                // Defaults to 7 if the model text does not parse; TryParse writes 0 on failure, so
-                // 0 is what is then passed to the phone type lookup.
-                int modelNumber = 7;
-                int.TryParse(devices[0].model, out modelNumber);
+                // Defaults to 7 if the model text does not parse.
+                int modelNumber;
+                if (!int.TryParse(devices[0].model, out modelNumber)) modelNumber = 7;
                 PhoneCapabilities caps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(modelNumber, PhoneType.PhoneTypeCisco));
                 if (caps.canDisplayPNGImage)
                 {

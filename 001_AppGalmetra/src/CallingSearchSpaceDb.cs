@@ -33,8 +33,9 @@ namespace App_Galmetra {
         public static void deleteOther(string pkidList) {
             SqlParameter[] parameters;
             string names = buildPkidParameters(pkidList, out parameters);
+            // An empty list keeps no rows.
             DBTools.executeNonQuery(Configuration.connectionString,
-            String.Format(" delete from CallingSearchSpace where pkid not in ( {0} )", names), parameters);
+            String.Format(names == "" ? " delete from CallingSearchSpace" : " delete from CallingSearchSpace where pkid not in ( {0} )", names), parameters);
         }
 
         // Turns a comma separated list of (optionally quoted) pkids into query parameters

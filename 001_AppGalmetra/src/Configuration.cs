@@ -1209,6 +1209,7 @@ namespace App_Galmetra
 
             RegistryKey regKey = Registry.LocalMachine.CreateSubKey(getApplicationRegistryKeyString());
             regKey.SetValue(parameter, encVal);
+            regKey.Close();
         }
 
         /// <summary>
@@ -1219,6 +1220,7 @@ namespace App_Galmetra
         {
             RegistryKey regKey = Registry.LocalMachine.CreateSubKey(getApplicationRegistryKeyString());
             object encVal = regKey.GetValue(parameter);
+            regKey.Close();
             if (encVal != null)
                 return DecryptPass(encVal.ToString());
             return defaultValue;

@@ -151,6 +151,7 @@ namespace App_Galmetra {
                         errorMessage.Text = "There is no tenant associated with this user";
                         tenantList.DataSource = null;
                         tenantList.DataBind();
+                        tenantList.Items.Clear();
                     }
                 } else {
                     tenantList.Enabled = true;

@@ -30,17 +30,17 @@ namespace App_Galmetra
         protected System.Web.UI.WebControls.Label errorMessage;
 
         /// <summary>
-        /// Kept in Session, not ViewState, so every instance of this control in the same session
-        /// shares one directory. Returns -1 when nothing is stored yet.
+        /// Kept in ViewState, as the other directory editors keep it, so each page keeps its own
+        /// directory. Returns -1 when nothing is stored yet.
         /// </summary>
         public int directoryID {
             get {
-                return Shared.Converter.intValue(Session["directoryID"], -1);
+                return Shared.Converter.intValue(ViewState["directoryID"], -1);
             } set {
                 // Setting the id rebuilds the grid at once; a failure is logged and shown in
                 // errorMessage instead of being thrown to the page.
                 try {
-                    Session["directoryID"] = value;
+                    ViewState["directoryID"] = value;
                     buildGrid();
                 } catch (Exception e) {
                     Configuration.logger.LogError(e);
@@ -136,10 +136,12 @@ namespace App_Galmetra
                 } catch (SqlException sqlEx) {
                     Configuration.logger.LogError(sqlEx.ToString());
                     Configuration.logger.LogError(script.ToString());
+                    errorMessage.Text = "Error: " + sqlEx.Message;
                     return;
                 }
             } catch (Exception e) {
                 Configuration.logger.LogError(e.ToString());
+                errorMessage.Text = "Error: " + e.Message;
                 return;
             }
             return;

@@ -45,6 +45,7 @@ namespace App_Galmetra
 
         protected void Page_Load(object sender, EventArgs e) {
             directoryFieldsGridError.Text = "";
+            errorMessage.Text = "";
         }
 
         public override bool Visible { get { return base.Visible; } set { base.Visible = value; directoryPanel.Visible = value; } }

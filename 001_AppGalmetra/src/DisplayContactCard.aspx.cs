@@ -14,12 +14,12 @@ namespace App_Galmetra
     public class DisplayContactCard : System.Web.UI.Page
     {
         //user supplied parameters available on the url
-        private static string dn = "";
-        private static string name = "";
-        private static bool showDetailsCardBeforePhotoOnly = true;
-        private static string firstPhoneNumber = "";
-        private static string secondPhoneNumber = "";
-        private static string thirdPhoneNumber = "";
+        private string dn = "";
+        private string name = "";
+        private bool showDetailsCardBeforePhotoOnly = true;
+        private string firstPhoneNumber = "";
+        private string secondPhoneNumber = "";
+        private string thirdPhoneNumber = "";
 
         public static string getContactCardURL(string host, string dn, string phoneName, bool showDetailsCardBeforePhotoOnly, string firstPhoneNumber, string secondPhoneNumber, string thirdPhoneNumber)
         {
@@ -42,7 +42,7 @@ namespace App_Galmetra
                 //read user supplied url parameters
                 if (Request["dn"] != null)
                 {
-                    dn = HttpUtility.UrlDecode(Request["dn"]);
+                    dn = Request["dn"];
                 }
 
                 if (Request["name"] != null)
@@ -57,17 +57,17 @@ namespace App_Galmetra
 
                 if (Request["n1"] != null)
                 {
-                    firstPhoneNumber = HttpUtility.UrlDecode(Request["n1"]);
+                    firstPhoneNumber = Request["n1"];
                 }
 
                 if (Request["n2"] != null)
                 {
-                    secondPhoneNumber = HttpUtility.UrlDecode(Request["n2"]);
+                    secondPhoneNumber = Request["n2"];
                 }
 
                 if (Request["n3"] != null)
                 {
-                    thirdPhoneNumber = HttpUtility.UrlDecode(Request["n3"]);
+                    thirdPhoneNumber = Request["n3"];
                 }
 
                 //get the phone type of the device

@@ -57,9 +57,9 @@ namespace App_Galmetra
             registryTable.Columns.Add("value");
             // Values are read only for a logged-in user; otherwise one placeholder row is shown.
             if(Login.currentUser != null) {
-                // CreateSubKey opens the key with write access and creates it if it does not
-                // exist.
-                key = Registry.LocalMachine.CreateSubKey(registryKey_);
+                // The key is opened read-only; CreateSubKey, which needs write access, makes it
+                // only when it does not exist.
+                key = Registry.LocalMachine.OpenSubKey(registryKey_) ?? Registry.LocalMachine.CreateSubKey(registryKey_);
                 string[] registryValueNames = key.GetValueNames();
                 for (int i = 0; i < registryValueNames.Count(); i++) {
                     DataRow dr = registryTable.NewRow();

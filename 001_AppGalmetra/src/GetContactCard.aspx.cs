@@ -11,12 +11,12 @@ namespace App_Galmetra
     public class GetContactCard : System.Web.UI.Page
     {
         #region page variables
-        private static string dn = "";
-        private static string name = "";
-        private static bool showDetailsCardBeforePhotoOnly = true;
-        private static string firstPhoneNumber = "";
-        private static string secondPhoneNumber = "";
-        private static string thirdPhoneNumber = "";
+        private string dn = "";
+        private string name = "";
+        private bool showDetailsCardBeforePhotoOnly = true;
+        private string firstPhoneNumber = "";
+        private string secondPhoneNumber = "";
+        private string thirdPhoneNumber = "";
         #endregion
         public static string getContactCardURL(string host, string dn, string phoneName, bool showDetailsCardBeforePhotoOnly, string firstPhoneNumber, string secondPhoneNumber, string thirdPhoneNumber)
         {
@@ -35,7 +35,7 @@ namespace App_Galmetra
                 Response.ContentType = "text/xml";
                 if (Request["dn"] != null)
                 {
-                    dn = HttpUtility.UrlDecode(Request["dn"]);
+                    dn = Request["dn"];
                 }
                 if (Request["name"] != null)
                 {
@@ -49,17 +49,17 @@ namespace App_Galmetra
 
                 if (Request["n1"] != null)
                 {
-                    firstPhoneNumber = HttpUtility.UrlDecode(Request["n1"]);
+                    firstPhoneNumber = Request["n1"];
                 }
 
                 if (Request["n2"] != null)
                 {
-                    secondPhoneNumber = HttpUtility.UrlDecode(Request["n2"]);
+                    secondPhoneNumber = Request["n2"];
                 }
 
                 if (Request["n3"] != null)
                 {
-                    thirdPhoneNumber = HttpUtility.UrlDecode(Request["n3"]);
+                    thirdPhoneNumber = Request["n3"];
                 }
 
                 App_Galmetra.DataModel.LdapUsersDs.LdapUsersDataTable ludt =

@@ -34,8 +34,8 @@ namespace App_Galmetra
 
         /// <summary>
         /// Holds the chosen ids as Hashtable keys with null values, so each id appears once. Null
-        /// until loadData runs with keepOldSelected false, and the add and remove handlers need it
-        /// set.
+        /// until loadData runs with keepOldSelected false (getSelectedIds then reads it as empty),
+        /// and the add and remove handlers need it set.
         /// </summary>
         protected Hashtable selectedIds {
             get { return (Hashtable) ViewState["selectedIds"]; }
@@ -43,7 +43,7 @@ namespace App_Galmetra
         }
 
         public string[] getSelectedIds() {
-            Hashtable ids = selectedIds;
+            Hashtable ids = selectedIds ?? new Hashtable();
             ArrayList ret = new ArrayList();
             foreach (string id in ids.Keys) {
                 ret.Add(id);
@@ -223,29 +223,34 @@ namespace App_Galmetra
             }
             int totalCount = view.Count;
             int count = 0;
+            bool capped = false;
             Hashtable existingItems = new Hashtable();
             list.Items.Clear();
+            // With setIds every row that the side filter keeps is selected, including rows that
+            // the text filter or the cap below leave out of the list.
+            if (setIds) {
+                for (int i = 0; i < view.Count; i++) {
+                    if (!existingItems.ContainsKey(view[i][uniqueIdColumn_].ToString())) {
+                        existingItems.Add(view[i][uniqueIdColumn_].ToString(), null);
+                    }
+                }
+            }
             for (int i = 0; i < view.Count; i++) {
                 if (!filtered || DBTools.formatRowExpresion(view[i].Row, filterColumnTemplate_).ToLower().IndexOf(filterValue_.ToLower()) != -1) {
                     count++;
                     ListItem item = new ListItem();
                     item.Value = view[i][uniqueIdColumn_].ToString();
-                    if (setIds) {
-                        if (!existingItems.ContainsKey(item.Value)) {
-                            existingItems.Add(item.Value, null);
-                        }
-                    }
                     item.Text = DBTools.formatRowExpresion(view[i].Row, textTemplate_);
                     list.Items.Add(item);
-                    // On large systems the list stops at the configured maximum and is marked
-                    // filtered, so the footer reports "Filtered: count of total".
+                    // On large systems the list stops at the configured maximum, so the footer
+                    // reports "Filtered: count of total".
                     if (Configuration.largeSystemFlag && Configuration.largeSystemMaxListBoxItems <= count) {
-                        filtered = true;
+                        capped = true;
                         break;
                     }
                 }
             }
-            if (filtered) {
+            if (filtered || capped) {
                 footer.Text = String.Format("<BR>Filtered: {0} of {1}", count, totalCount);
             } else {
                 footer.Text = String.Format("<BR>Showing: {0} users.", count);

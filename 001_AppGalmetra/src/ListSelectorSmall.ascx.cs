@@ -30,11 +30,11 @@ namespace App_Galmetra {
         protected Label rightFooter;
 
         /// <summary>
-        /// Returns the keys of selectedIds in hashtable order, not in list order. It throws if
-        /// selectedIds was never set, because only loadList with setIds, or a caller, assigns it.
+        /// Returns the keys of selectedIds in hashtable order, not in list order. A selectedIds
+        /// that was never set (only loadList with setIds, or a caller, assigns it) reads as empty.
         /// </summary>
         public string[] getSelectedIds() {
-            Hashtable selected = selectedIds;
+            Hashtable selected = selectedIds ?? new Hashtable();
 
             ArrayList rv = new ArrayList();
 
@@ -217,6 +217,13 @@ namespace App_Galmetra {
 
             list.Items.Clear();
             for (int i = 0; i < dv.Count; i++) {
+                // Only the right list rebuilds selectedIds, from every row that the side filter
+                // keeps, so rows hidden by the text filter stay selected.
+                if (setIds) {
+                    if (!ids.ContainsKey(dv[i][uniqueIdColumn_].ToString()))
+                        ids.Add(dv[i][uniqueIdColumn_].ToString(), null);
+                }
+
                 // Case-insensitive substring match on the row formatted with
                 // filterColumnTemplate_.
                 if (!filtered || DBTools.formatRowExpresion(dv[i].Row, filterColumnTemplate_).ToLower().IndexOf(filterValue_.ToLower()) != -1) {
@@ -224,13 +231,6 @@ namespace App_Galmetra {
                     ListItem item = new ListItem();
                     
                     item.Value = dv[i][uniqueIdColumn_].ToString();
-                    
-                    // Only the right list rebuilds selectedIds, so rows hidden by the text filter
-                    // drop out of the selection.
-                    if (setIds) {
-                        if (!ids.ContainsKey(item.Value))
-                            ids.Add(item.Value, null);
-                    }
 
                     item.Text = DBTools.formatRowExpresion(dv[i].Row, textTemplate_);
                     list.Items.Add(item);

@@ -9,8 +9,9 @@ namespace App_Galmetra {
 		protected System.Web.UI.HtmlControls.HtmlForm Form1;
 
 		protected void Page_Load(object sender, System.EventArgs e) {
-			// Clears only the session user; the forms authentication cookie is left as it is.
+			// Clears the session user and the forms authentication cookie.
 			Login.currentUser = null;
+			System.Web.Security.FormsAuthentication.SignOut();
 			// Goes to Tenants.aspx, whose check sends the browser on to Login when no session user
 			// is set.
 			Response.Redirect( "Tenants.aspx" );

@@ -56,24 +56,24 @@ namespace App_Galmetra {
         }
 
         /// <summary>
-        /// Replaces the tenant's login. The tenant's existing accounts are deleted first, so
-        /// reusing the tenant's own current name does not count as taken. The method throws if
-        /// another tenant already uses the name; by then the old account is already gone.
+        /// Replaces the tenant's login. Reusing the tenant's own current name does not count as
+        /// taken. The method throws, before the old account is deleted, if another tenant or the
+        /// administrator already uses the name.
         /// </summary>
         public static int updateTenantUser(
               string userName
             , string password
             , System.Data.SqlTypes.SqlInt32 tenantID
        ) {
+            System.Data.DataTable users = SecurityDb.getUsers( new System.Data.SqlClient.SqlParameter( "@userName", userName)); 
+            if ( users.Select("isnull(tenantID, -1) <> " + tenantID.Value).Length != 0) {
+                throw new System.Exception("User name is already used.");
+            }
+
             Shared.DB.DBTools.executeNonQuery( Configuration.connectionString,
                 " delete from Security where tenantID=@tenantID ",
                 new System.Data.SqlClient.SqlParameter( "@tenantID", tenantID)
            );
-
-            System.Data.DataTable users = SecurityDb.getUsers( new System.Data.SqlClient.SqlParameter( "@userName", userName)); 
-            if ( users.Rows.Count != 0) {
-                throw new System.Exception("User name is already used.");
-            }
 
             // Returns the new identity. The password is stored exactly as given, so the caller
             // must pass it already hashed for verifyPassword to match.

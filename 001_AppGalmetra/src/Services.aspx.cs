@@ -415,7 +415,11 @@ namespace App_Galmetra
         {
             try
             {
-                if (newPassword.Text == newPassword2.Text)
+                if (newPassword.Text == "")
+                {
+                    errorMessage.Text = "Type the new password in both text boxes.";
+                }
+                else if (newPassword.Text == newPassword2.Text)
                 {
                     string s = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(newPassword.Text, "SHA1");
                     

@@ -486,18 +486,18 @@ namespace App_Galmetra {
         }
 
         public static string getLdapFilter(string ou) {
-            // The returned value is already a quoted SQL literal; with an empty ou it matches any
-            // dn.
-            string ldapFilter = "'%'";
+            // The returned value is a LIKE pattern for the @ldapFilter parameter; with an empty ou
+            // it matches any dn.
+            string ldapFilter = "%";
             if (ou == "")
                 return ldapFilter;
             // Using trailing % wildcard to attempt to ensure single OU/DC/CN match
             if (Configuration.siteCodeIsOU) {
-                ldapFilter = string.Format("'%OU={0}%'", ou);
+                ldapFilter = string.Format("%OU={0}%", ou);
             } else if (Configuration.siteCodeIsDC) {
-                ldapFilter = string.Format("'%DC={0}%'", ou);
+                ldapFilter = string.Format("%DC={0}%", ou);
             } else if (Configuration.siteCodeIsCN) {
-                ldapFilter = string.Format("'%CN={0}%'", ou);
+                ldapFilter = string.Format("%CN={0}%", ou);
             }
             return ldapFilter;
         }

@@ -117,7 +117,9 @@ namespace App_Galmetra {
 
 					string label = (Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_DC) ? "{label}" : "{dataSourceLabel}";
 
-					tenantUsers = TenantUserMapDb.getTenantUsers(int.Parse(tenantList.SelectedValue));
+					if (!tenantRecords[0].isDynamic) {
+						tenantUsers = TenantUserMapDb.getTenantUsers(int.Parse(tenantList.SelectedValue));
+					}
 					userList.loadData(tenantUsers,
 												"userID",
 												"{lastName}, {firstName} / {phoneNumber} / {filter} / " + label,
@@ -342,7 +344,9 @@ namespace App_Galmetra {
 
 		protected void changePasswordClick(object sender, EventArgs e) {
 			try {
-				if (password.Text == password2.Text) {
+				if (password.Text == "") {
+					errorMessage.Text = "Type the new password in both text boxes.";
+				} else if (password.Text == password2.Text) {
 					string passwordHash = FormsAuthentication.HashPasswordForStoringInConfigFile(password.Text, "SHA1");
 					SecurityDb.updateTenantUser(userName.Text, passwordHash, int.Parse(tenantList.SelectedValue));
 				} else {

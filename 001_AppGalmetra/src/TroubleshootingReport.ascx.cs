@@ -150,14 +150,14 @@ namespace App_Galmetra
                 String description = String.Format(
                     "Problem Description: \n\n{0}",
                     report.Text);
-                // The labels run straight into the values with no line breaks between the fields.
+                // Each field starts on a line of its own.
                 description +=
-                        "Customer Name: \n" + customerName +
-                        "Maintenance End Date: \n" + Utils.getMaintEndDate() +
-                        "App-Galmetra Version: \n" + Configuration.setupVersion +
-                        "EMAIL: \n" + email.Text +
-                        "PHONE: \n" + phoneNumber.Text +
-                        "Upload File: \n" + zipFilename;
+                        "\nCustomer Name: \n" + customerName +
+                        "\nMaintenance End Date: \n" + Utils.getMaintEndDate() +
+                        "\nApp-Galmetra Version: \n" + Configuration.setupVersion +
+                        "\nEMAIL: \n" + email.Text +
+                        "\nPHONE: \n" + phoneNumber.Text +
+                        "\nUpload File: \n" + zipFilename;
 
                 FileUtils.writeFile(reportPath + "\\reportDescription.txt", description);
 
@@ -197,9 +197,9 @@ namespace App_Galmetra
                     Path.Combine(applicationPath_, "Report"),
                     supportEmail_);
                 warningImg.Visible = true;
-                // This also runs when the failure happened before the folder was created, in which
-                // case Directory.Delete throws from inside the catch.
-                Directory.Delete(reportPath, true);
+                // The failure may have happened before the folder was created.
+                if (Directory.Exists(reportPath))
+                    Directory.Delete(reportPath, true);
             }
 
 

@@ -103,8 +103,8 @@ namespace App_Galmetra
         DeviceDs.DeviceDataTable devices = DeviceDb.get(new SqlParameter("@name", name));
         if (devices.Count > 0)
         {
-            int modelNumber = 7;
-            int.TryParse(devices[0].model, out modelNumber);
+            int modelNumber;
+            if (!int.TryParse(devices[0].model, out modelNumber)) modelNumber = 7;
             PhoneCapabilities caps = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(modelNumber, PhoneType.PhoneTypeCisco));
             if (Configuration.showDetailsSoftKey && caps.canDisplayPNGImage)
             {

@@ -520,6 +520,8 @@ namespace App_Galmetra
 
                 ArrayList userIDs = new ArrayList();
                 ArrayList userDeviceMapIDs = new ArrayList();
+                // Users are deleted at the end only when every user page was read.
+                bool allUserPagesRead = true;
 
                 // load the user information present in DB
                 Hashtable existingUsers = getExistingLdapUsers();
@@ -600,6 +602,7 @@ namespace App_Galmetra
                         catch (Exception excLia)
                         {
                             Configuration.logger.LogError(excLia);
+                            allUserPagesRead = false;
                         }
 
                     }
@@ -648,7 +651,7 @@ namespace App_Galmetra
                     }
                 }
                 string[] prevIdsArray = (string[])prevUserIds.ToArray(typeof(string));
-                if (prevIdsArray.Length != 0)
+                if (prevIdsArray.Length != 0 && allUserPagesRead)
                 {
                     LdapUsersDb.delete(String.Join(", ", prevIdsArray));
                 }

@@ -83,6 +83,7 @@ namespace App_Galmetra.PhonePages
                 // and the response stream is not seekable.
                 png.Save(pngstream, System.Drawing.Imaging.ImageFormat.Png);
                 Response.BinaryWrite(pngstream.ToArray());
+                png.Dispose();
                 }
             catch (Exception ex)
                 {
@@ -110,7 +111,9 @@ namespace App_Galmetra.PhonePages
             while (size.Height > area.Height)
                 {
                 // Make the font one size smaller
+                Font larger = font;
                 font = new Font("Arial", Convert.ToSingle(font.SizeInPoints - .5));
+                larger.Dispose();
 
                 // But not smaller than 8
                 if (font.SizeInPoints == 8)
