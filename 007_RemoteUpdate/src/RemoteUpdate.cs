@@ -107,11 +107,11 @@ namespace RemoteUpdate
 
 			// It could be a relative or absolute URL
 			String url;
-			if (targetLocation.ToLower().StartsWith("http://"))
+			if (targetLocation.ToLower().StartsWith("http://") || targetLocation.ToLower().StartsWith("https://"))
 				url = targetLocation;
 			else
 				url = manifestUrl.ToString().Substring(0, manifestUrl.ToString().LastIndexOf("/")) + "/" + targetLocation;
-			String targetFile = this.targetDirectory + "/" + targetLocation;
+			String targetFile = this.targetDirectory + "/" + Path.GetFileName(targetLocation);
 
 			// Download the file
 
