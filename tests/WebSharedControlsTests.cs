@@ -1,13 +1,16 @@
 using System;
+using System.Data;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Web.UI.WebControls;
 using Xunit;
 
 namespace Tests
 {
 	/// <summary>
-	/// The 008 controls on their example page, each step posted back as a browser posts the form.
+	/// The 008 controls on their example page, each step posted back as a browser posts the form;
+	/// the list selector's loads also in-process, as a page's code calls them.
 	/// </summary>
 	public class WebSharedControlsTests
 	{
@@ -53,6 +56,70 @@ namespace Tests
 			Assert.Contains("<span id=\"events\">Removed: 3</span>", page);
 			Assert.Contains("value=\"3\"", options(page, "colors_lbLeft"));
 			Assert.DoesNotContain("value=\"3\"", options(page, "colors_lbRight"));
+		}
+
+		/// <summary>
+		/// A list selector with the lists and footers that its .ascx makes.
+		/// </summary>
+		class ColorSelector : WebShared.Controls.ListSelector
+		{
+			public ColorSelector()
+			{
+				lbLeft = new ListBox();
+				lbRight = new ListBox();
+				leftFooter = new Label();
+				rightFooter = new Label();
+			}
+
+			/// <summary>
+			/// Selects id in the left list and clicks Add.
+			/// </summary>
+			public void add(string id)
+			{
+				lbLeft.Items.FindByValue(id).Selected = true;
+				addButton_Click(addButton, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// The example page's colours, none of them selected, with ids of the type given.
+		/// </summary>
+		static DataTable colors(Type id)
+		{
+			DataTable table = new DataTable();
+			table.Columns.Add("id", id);
+			table.Columns.Add("name");
+			table.Columns.Add("isSelected", typeof(int));
+			table.Rows.Add(1, "Red", 0);
+			table.Rows.Add(2, "Green", 0);
+			table.Rows.Add(3, "Blue", 0);
+			return table;
+		}
+
+		[Fact]
+		public void ListSelectorFirstLoadedKeepingTheSelectionStartsWithNoneAndAdds()
+		{
+			ColorSelector selector = new ColorSelector();
+			selector.loadData(colors(typeof(string)), "id", "{name}", "name", true);
+			Assert.Equal(3, selector.lbLeft.Items.Count);
+			Assert.Equal(0, selector.lbRight.Items.Count);
+
+			selector.add("2");
+			Assert.Equal(new[] { "2" }, selector.getSelectedIds());
+			Assert.Equal("Green", selector.lbRight.Items[0].Text);
+		}
+
+		[Fact]
+		public void ListSelectorKeepsAnEmptySelectionOverNumericIds()
+		{
+			ColorSelector selector = new ColorSelector();
+			DataTable table = colors(typeof(int));
+			selector.loadData(table, "id", "{name}", "name", false);
+			selector.setFilter("{name}", "g");
+			selector.loadData(table, true);
+			Assert.Equal("Green", selector.lbLeft.Items[0].Text);
+			Assert.Equal(1, selector.lbLeft.Items.Count);
+			Assert.Equal(0, selector.lbRight.Items.Count);
 		}
 
 		[Fact]

@@ -102,7 +102,7 @@ namespace WebShared.Controls
 		public string[] getSelectedIds()
 		{
 			// selectedIds is filled only by loadList when setIds is true, that is, when the right
-			// list is built from isSelected.
+			// list is built from isSelected; until then it is empty.
 			Hashtable selected = selectedIds;
 			ArrayList ids = new ArrayList();
 			foreach( string id in selected.Keys )
@@ -119,7 +119,7 @@ namespace WebShared.Controls
 		{
 			get
 			{
-				return (Hashtable)ViewState[ "selectedIds" ];
+				return (Hashtable)( ViewState[ "selectedIds" ] ?? ( ViewState[ "selectedIds" ] = new Hashtable() ) );
 			}
 			set
 			{
@@ -294,8 +294,8 @@ namespace WebShared.Controls
 				// Prepare arrays
 				string[] escapedIds = Array.ConvertAll( getSelectedIds(), id => id.Replace( "'", "''" ) );
 				// Ids are quoted and embedded quotes doubled, e.g. a and b'c become 'a', 'b''c'.
-				// With no ids the list is ''.
-				string ids_string = "'"+String.Join( "', '", escapedIds )+"'";
+				// With no ids the list is null, which no row matches.
+				string ids_string = escapedIds.Length == 0 ? "null" : "'"+String.Join( "', '", escapedIds )+"'";
 				string selectorFilter = String.Format( " {0} not in ( {1} )", uniqueIdColumn_, ids_string );
 				// setIds is false here, so the current selectedIds table stays as it is.
 				loadList( dataSource, lbLeft, selectorFilter, leftFooter, false );
