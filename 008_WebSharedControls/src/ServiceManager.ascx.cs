@@ -88,9 +88,9 @@ namespace WebShared.Controls
 			{
 				if( ViewState[ "serviceOperationsTimeout_" ] != null )
 				{
-					// Kept in ViewState as a seconds string and read back as whole seconds, e.g.
-					// 10 seconds is stored as "10".
-					return new TimeSpan( 0, 0, int.Parse( ViewState[ "serviceOperationsTimeout_" ].ToString() ) );
+					// Kept in ViewState as a seconds string and read back with its fraction, e.g.
+					// 10 seconds is stored as "10" and half a second as "0.5".
+					return TimeSpan.FromSeconds( double.Parse( ViewState[ "serviceOperationsTimeout_" ].ToString() ) );
 				}
 				throw new Exception( "Please call init() for ServiceManager" );
 			}
