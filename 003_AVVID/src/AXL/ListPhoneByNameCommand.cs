@@ -46,8 +46,8 @@ namespace AVVID.AXL
 			w.WriteAttributeString("xsi:type","XRequest");
 			w.WriteAttributeString("sequence","1234");
 			w.WriteStartElement("searchString");
-				// The search pattern is written without escaping.
-				w.WriteRaw(pattern_);
+				// The search pattern is written as escaped text.
+				w.WriteString(pattern_);
 			w.WriteEndElement();
 			w.WriteEndElement();
 			return s.ToString();

@@ -374,8 +374,8 @@ namespace AVVID.AXL
 			}
 			if(success)
 			{
-				// Fault detection is a plain text search for the exact "<SOAP-ENV:Fault>" tag. A
-				// fault written with another prefix or with attributes is not caught by it.
+				// Fault detection is a plain text search for the closing tag of a Fault element,
+				// whatever its envelope prefix.
 				if(isAXLFault(soapResponse))
 				{
 					throw new Exception("AXL returned an error in response. "+soapResponse);
@@ -445,7 +445,7 @@ namespace AVVID.AXL
 
 		protected bool isAXLFault(string axlResponse)
 		{
-			if (axlResponse.IndexOf("<SOAP-ENV:Fault>") != -1)
+			if (axlResponse.IndexOf(":Fault>") != -1)
 			{
 				return true;
 			}
@@ -454,8 +454,7 @@ namespace AVVID.AXL
 
 		/// <summary>
 		/// "&amp;amp;" is replaced last, so that a sequence like "&amp;amp;lt;" becomes "&amp;lt;"
-		/// and is not decoded twice. "&amp;quot;" becomes a single quote, not a double quote. A
-		/// null input returns null.
+		/// and is not decoded twice. A null input returns null.
 		/// </summary>
 		public static string HtmlDecode( string input ) 
 		{ 
@@ -463,7 +462,7 @@ namespace AVVID.AXL
  
 			if( input != null ) 
 			{ 
-				retVal = input.Replace( "&quot;", "'" ) 
+				retVal = input.Replace( "&quot;", "\"" ) 
 					.Replace( "&gt;", ">" ) 
 					.Replace( "&lt;", "<" ) 
 					.Replace( "&nbsp;", " " ) 
@@ -624,7 +623,7 @@ namespace AVVID.AXL
 			else
 			{
 				w.WriteStartElement("name");
-				w.WriteRaw(name_);
+				w.WriteString(name_);
 				w.WriteEndElement();
 			}
 			
@@ -707,7 +706,7 @@ namespace AVVID.AXL
 			else
 			{
 				w.WriteStartElement("name");
-				w.WriteRaw(name_);
+				w.WriteString(name_);
 				w.WriteEndElement();
 			}
 			
