@@ -27,7 +27,7 @@ namespace AVVID.EndpointControl
 		public static string phoneEncodeXML(string text)
 		{
 			text = text.Replace("&", "&amp;");
-			text = text.Replace("“", "&quot;");
+			text = text.Replace("\"", "&quot;");
 			text = text.Replace("'", "&apos;");
 			text = text.Replace("<", "&lt;");
 			text = text.Replace(">", "&gt;");
@@ -114,6 +114,11 @@ namespace AVVID.EndpointControl
 			{
 				AsyncResults asyncResults = new AsyncResults();
 				PhoneUtils.sendURL(url, userName, password, remotePhoneHost, timeToTrySending, retryNumber, asyncResults);
+				asyncResults.join(1, TimeSpan.MaxValue);
+				if(asyncResults.failed > 0)
+				{
+					throw (Exception)asyncResults.exceptions.items[0];
+				}
 			}
 			catch(Exception e)
 			{

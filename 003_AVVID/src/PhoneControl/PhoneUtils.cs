@@ -71,9 +71,7 @@ namespace AVVID.PhoneControl
 		public static string phoneEncodeXML(string text)
 		{
 			text = text.Replace("&", "&amp;");
-			// Matches the typographic left quote, not the ASCII double quote, so an ASCII " stays
-			// as is.
-			text = text.Replace("“", "&quot;");
+			text = text.Replace("\"", "&quot;");
 			text = text.Replace("'", "&apos;");
 			text = text.Replace("<", "&lt;");
 			text = text.Replace(">", "&gt;");
@@ -84,18 +82,17 @@ namespace AVVID.PhoneControl
 		// greater than 32 characters
 		public static string phoneEncodeXML32Char(string text)
 		{
-			text = text.Replace("&", "&amp;");
-			text = text.Replace("“", "&quot;");
-			text = text.Replace("'", "&apos;");
-			text = text.Replace("<", "&lt;");
-			text = text.Replace(">", "&gt;");
-	
-			// Truncation comes after escaping, so an entity can be cut in half, e.g. "&amp;" split
-			// at the 32nd char.
+			// Truncation comes before escaping, so no entity is cut in half.
 			if(text.Length > 32)
 			{
 				text = text.Substring(0,32);
 			}
+	
+			text = text.Replace("&", "&amp;");
+			text = text.Replace("\"", "&quot;");
+			text = text.Replace("'", "&apos;");
+			text = text.Replace("<", "&lt;");
+			text = text.Replace(">", "&gt;");
 			return text;
 		}
 
@@ -103,16 +100,16 @@ namespace AVVID.PhoneControl
 		// greater than 64 characters
 		public static string phoneEncodeXML64Char(string text)
 		{
-			text = text.Replace("&", "&amp;");
-			text = text.Replace("“", "&quot;");
-			text = text.Replace("'", "&apos;");
-			text = text.Replace("<", "&lt;");
-			text = text.Replace(">", "&gt;");
-	
 			if(text.Length > 64)
 			{
 				text = text.Substring(0,64);
 			}
+	
+			text = text.Replace("&", "&amp;");
+			text = text.Replace("\"", "&quot;");
+			text = text.Replace("'", "&apos;");
+			text = text.Replace("<", "&lt;");
+			text = text.Replace(">", "&gt;");
 			return text;
 		}
 
@@ -175,9 +172,14 @@ namespace AVVID.PhoneControl
 			try
 			{
 				Shared.DataStructures.AsyncResults asyncResults = new Shared.DataStructures.AsyncResults();
-				// Only errors while building or starting the send are logged here; errors from the
-				// post itself land in asyncResults.
+				// The post runs on its own thread; its failure is read from asyncResults and thrown
+				// here, so it is logged below.
 				PhoneUtils.sendURL(url, userName, password, remotePhoneHost, timeToTrySending, retryNumber, asyncResults);
+				asyncResults.join(1, TimeSpan.MaxValue);
+				if(asyncResults.failed > 0)
+				{
+					throw (Exception)asyncResults.exceptions.items[0];
+				}
 			}
 			catch(Exception e)
 			{
