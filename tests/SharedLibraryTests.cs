@@ -50,6 +50,15 @@ namespace Tests
 			Exception e = Assert.Throws<Exception>(() => Tools.runApplication("/bin/sh", "-c \"echo failed >&2\""));
 			Assert.Equal("failed\n", e.Message);
 		}
+
+		[Fact]
+		public void RunApplicationStopsAProgramThatOutrunsItsTimeout()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Tools.runApplication("/bin/sh", "-c \"sleep 2; touch " + file + "\"", TimeSpan.FromMilliseconds(300));
+			Thread.Sleep(3000);
+			Assert.False(File.Exists(file));
+		}
 	}
 
 	/// <summary>
@@ -88,6 +97,22 @@ namespace Tests
 			File.Delete(file);
 			Assert.StartsWith("SQLite format 3", copy);
 			Assert.Contains("CREATE TABLE \"Reference\"", copy);
+		}
+
+		[Fact]
+		public void BackupThrowsWhenItsFileCannotBeWritten()
+		{
+			// The file name is taken by a folder.
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(Path.Combine(folder, "SharedTests.bak"));
+			try
+			{
+				Assert.Throws<SqlException>(() => DBTools.backupDatabaseSSPI(Site.SqlServer, "SharedTests", folder + "\\SharedTests.bak"));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
 		}
 
 		[Fact]
@@ -301,6 +326,7 @@ namespace Tests
 		{
 			[Configurable] public string callManager2 = "127.0.0.2";
 			[Configurable] public string mode = "b";
+			[Configurable] public string callManager3;
 		}
 
 		class ConfigurableAttribute : Attribute
@@ -376,6 +402,7 @@ namespace Tests
 			UI.loadControls(page, settings);
 			Assert.Equal("127.0.0.2", page.boxes[1].Text);
 			Assert.Equal(1, mode.SelectedIndex);
+			Assert.Equal("", page.boxes[2].Text);
 			page.boxes[1].Text = "127.0.0.3";
 			UI.safeSetSelectedValue(mode, "c", true);
 			UI.saveControls(page, settings);

@@ -390,16 +390,22 @@ namespace Shared.DB
             }
             sqlServer.Connect( serverName, userName, password);
 
-            Console.WriteLine( "server {0}", sqlServer.Name);
+            try
+            {
+                Console.WriteLine( "server {0}", sqlServer.Name);
 
-            Database database = (Database)sqlServer.Databases.Item( databaseName, null);
-            Console.WriteLine( "database {0}", database.Name);
+                Database database = (Database)sqlServer.Databases.Item( databaseName, null);
+                Console.WriteLine( "database {0}", database.Name);
 
-            backup.Database = database.Name;
-            backup.Files = file;
+                backup.Database = database.Name;
+                backup.Files = file;
 
-            backup.SQLBackup( sqlServer);
-            sqlServer.DisConnect();
+                backup.SQLBackup( sqlServer);
+            }
+            finally
+            {
+                sqlServer.DisConnect();
+            }
             sqlServer = null;
         }
 
@@ -435,9 +441,9 @@ namespace Shared.DB
 
             using ( SqlConnection sqlConn = new SqlConnection( String.Format( "Data Source={0};Initial Catalog={1};Integrated Security=True", serverAndInstance, databaseName)))
             {
-                // With this flag, lower-severity errors arrive as info messages instead of
-                // exceptions.
-                sqlConn.FireInfoMessageEventOnUserErrors = true;
+                // With this flag off, errors of user severity (such as a target file that cannot be
+                // written) arrive as exceptions, not as info messages.
+                sqlConn.FireInfoMessageEventOnUserErrors = false;
                 
                 sqlConn.Open();
 

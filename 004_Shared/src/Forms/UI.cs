@@ -24,11 +24,11 @@ namespace Shared.Forms
 					{
 						if (ctrl is TextBox)
 						{
-							ctrl.Text = field.GetValue(dataSource).ToString();
+							ctrl.Text = System.Convert.ToString(field.GetValue(dataSource));
 						}
 						else if (ctrl is ComboBox)
 						{
-							safeSetSelectedValue((ComboBox) ctrl, field.GetValue(dataSource).ToString(), true);
+							safeSetSelectedValue((ComboBox) ctrl, System.Convert.ToString(field.GetValue(dataSource)), true);
 						}
 					}
 				}

@@ -59,6 +59,7 @@ namespace Shared.InterProcess
 				Thread.Sleep(10);
 				if (DateTime.Now - startTime > timeout)
 				{
+					processInfo.Kill();
 					break;
 				}
 
