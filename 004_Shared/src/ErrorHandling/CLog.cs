@@ -22,10 +22,12 @@ namespace Shared.ErrorHandling
           EventLog.CreateEventSource(source, "Application");
         }
 
-        EventLog myLog = new EventLog();
-        myLog.Source = source;
+        using (EventLog myLog = new EventLog())
+        {
+          myLog.Source = source;
 
-        myLog.WriteEntry(logText, EventLogEntryType.Error);
+          myLog.WriteEntry(logText, EventLogEntryType.Error);
+        }
 
         Console.WriteLine(logText);
       }

@@ -38,7 +38,17 @@ namespace Shared.InterProcess
 				try
 				{
 					Mutex mySharedMutex = new Mutex(false, signalName);
-					if (mySharedMutex.WaitOne(1, false))
+					bool owned;
+					try
+					{
+						owned = mySharedMutex.WaitOne(1, false);
+					}
+					catch (AbandonedMutexException)
+					{
+						// The wait took over the mutex that its owner left.
+						owned = true;
+					}
+					if (owned)
 					{
 						mySharedMutex.ReleaseMutex();
 						mySharedMutex.Close();
@@ -89,7 +99,17 @@ namespace Shared.InterProcess
 			{
 				DateTime timeStarted = DateTime.Now;
 				Mutex mySharedMutex = new Mutex(false, simpleSignal.signalName);
-				if (mySharedMutex.WaitOne(timeToSend, false))
+				bool owned;
+				try
+				{
+					owned = mySharedMutex.WaitOne(timeToSend, false);
+				}
+				catch (AbandonedMutexException)
+				{
+					// The wait took over the mutex that its owner left.
+					owned = true;
+				}
+				if (owned)
 				{
 					do
 					{
