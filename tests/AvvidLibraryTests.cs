@@ -91,6 +91,14 @@ namespace Tests
 			Assert.NotNull(sent(url + marker + "d"));
 			Assert.Equal("SEP001122334455", PhoneUtils.getPhoneName(Address));
 		}
+
+		[Fact]
+		public void EncodedTextReadsBackAsGivenAndIsCutBetweenCharacters()
+		{
+			Assert.Equal("Reception &quot;Main&quot;", PhoneUtils.phoneEncodeXML("Reception \"Main\""));
+			Assert.Equal("“Main” Reception", XElement.Parse("<Title>" + PhoneUtils.phoneEncodeXML("“Main” Reception") + "</Title>").Value);
+			Assert.Equal("Corporate Directory - Sales & Ma", XElement.Parse("<Title>" + PhoneUtils.phoneEncodeXML32Char("Corporate Directory - Sales & Marketing") + "</Title>").Value);
+		}
 	}
 
 	public class EndpointControlTests
@@ -115,6 +123,12 @@ namespace Tests
 			Assert.Equal("<CiscoIPPhoneExecute><ExecuteItem URL=\"" + url + "\"/></CiscoIPPhoneExecute>", sent(url).Value);
 			Assert.Equal("SEP001122334455", Endpoint.PhoneUtils.getPhoneName(Address));
 		}
+
+		[Fact]
+		public void EncodedTextEscapesItsQuotes()
+		{
+			Assert.Equal("Reception &quot;Main&quot;", Endpoint.PhoneUtils.phoneEncodeXML("Reception \"Main\""));
+		}
 	}
 
 	/// <summary>
@@ -135,6 +149,7 @@ namespace Tests
 			Assert.Contains("Item not valid: the device was not found", fault);
 			Assert.Contains("<pattern>1001</pattern>", new GetLineCommand(context, "{80000000-0000-4000-8000-000000000001}").send());
 			Assert.Equal(new[] { "SEP00AABBCCDD01", "SEP00AABBCCDD02", "SEP00AABBCCDD0E", "SEP00AABBCCDD0F" }, ListPhoneByNameCommand.parseResponse(new ListPhoneByNameCommand(context, "SEP00AABBCCDD%").send()).Select(p => p.name));
+			Assert.Empty(ListPhoneByNameCommand.parseResponse(new ListPhoneByNameCommand(context, "Lobby & Hall%").send()));
 			Assert.Equal("PT_Internal", GetRoutePartitionCommand.parseResponse(new GetRoutePartitionCommand(context).send()).Single().name);
 			Guid cm = new Guid("60000000-0000-4000-8000-000000000001");
 			Assert.Equal(cm, GetCallManagerCommand.parseResponse(new GetCallManagerCommand(context, "cucm1").send()).uuid);
