@@ -91,7 +91,7 @@ namespace AppGalmetraConfiguration
             {
                 //Reset data destinations when changing ds type
                 if ((dataSourceTypeSQLServer.Checked && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_AD)
-                || (dataSourceTypeActiveDirectory.Checked && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_SQL))
+                || ((dataSourceTypeActiveDirectory.Checked || dataSourceTypeDC.Checked) && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_SQL))
                 {
                     //Force the user to select a new database
                     Configuration.sqlSourceDB = "";
