@@ -146,10 +146,9 @@ namespace App_Galmetra
                                             DeviceDb.updateDeviceData(device.pkid, device.name, device.description, device.tkModel.ToString(), device.fkDevicePool, device.fkCallingSearchSpace, clusterNumber);
                                         }
                                     }
-                                    // The id is recorded only after the insert or update succeeds.
-                                    // If the SQL call throws, the pkid is missing from this list;
-                                    // because a new pkid was already added to existingDevices, it
-                                    // ends up in the delete list for this run.
+                                    // The id is recorded after the insert or update, and also when
+                                    // the SQL call throws, so a stored device is not deleted at the
+                                    // end of this run.
                                     deviceIds.Add("'" + device.pkid.ToString() + "'" );
 
                                 }
@@ -159,6 +158,7 @@ namespace App_Galmetra
                                     // on. Other exception types are not caught here and abort the
                                     // whole run.
                                     Configuration.logger.LogError(ex.ToString());
+                                    deviceIds.Add("'" + device.pkid.ToString() + "'" );
                                 }
                             }
                         }
