@@ -127,6 +127,9 @@ namespace App_Galmetra
                         {
                             foreach (AVVID.AXL.Device device in devices)
                             {
+                                // The id is recorded as seen even when its insert or update
+                                // throws, so a stored device is not deleted at the end of this run.
+                                deviceIds.Add("'" + device.pkid.ToString() + "'" );
                                 try
                                 {
                                     // A pkid not yet known is inserted and remembered. A known one
@@ -146,10 +149,6 @@ namespace App_Galmetra
                                             DeviceDb.updateDeviceData(device.pkid, device.name, device.description, device.tkModel.ToString(), device.fkDevicePool, device.fkCallingSearchSpace, clusterNumber);
                                         }
                                     }
-                                    // The id is recorded after the insert or update, and also when
-                                    // the SQL call throws, so a stored device is not deleted at the
-                                    // end of this run.
-                                    deviceIds.Add("'" + device.pkid.ToString() + "'" );
 
                                 }
                                 catch (SqlException ex)
@@ -158,7 +157,6 @@ namespace App_Galmetra
                                     // on. Other exception types are not caught here and abort the
                                     // whole run.
                                     Configuration.logger.LogError(ex.ToString());
-                                    deviceIds.Add("'" + device.pkid.ToString() + "'" );
                                 }
                             }
                         }
