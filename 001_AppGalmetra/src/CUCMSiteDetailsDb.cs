@@ -81,17 +81,17 @@ namespace App_Galmetra {
         public static int updateClusterUserCount( int clusterNumber ) {
 
             // Update cluster User count
-            string moassql = "select COUNT(*) from UsersV where clusterNumber = @clusterNumber ";
+            string clusterUserCountSql = "select COUNT(*) from UsersV where clusterNumber = @clusterNumber ";
 
             // Cluster total from UsersV, stored on every site row of the cluster, so e.g. 3 sites
             // all show the same 120.
-            int moas_uc = DBTools.executeScalar( Configuration.connectionString, moassql, new SqlParameter( "@clusterNumber", clusterNumber ) );
+            int clusterUserCount = DBTools.executeScalar( Configuration.connectionString, clusterUserCountSql, new SqlParameter( "@clusterNumber", clusterNumber ) );
 
             string cnsql = "update CUCMSiteDetails set [clusterUserCount]=@clusterUserCount where [clusterNumber]=@clusterNumber; select cast(@@rowcount as int) updateCount  ";
 
             int res = DBTools.executeScalar( Configuration.connectionString, cnsql,
                 new SqlParameter( "@clusterNumber", clusterNumber ),
-                new SqlParameter( "@clusterUserCount", moas_uc ) );
+                new SqlParameter( "@clusterUserCount", clusterUserCount ) );
 
             // Site rows are re-read by clusterNumber so each one gets its own count next.
             CUCMSiteDetailsDs.CUCMSiteDetailsDataTable cucms = CUCMSiteDetailsDb.get( new SqlParameter( "@clusterNumber", clusterNumber ) );
@@ -101,8 +101,8 @@ namespace App_Galmetra {
             foreach( CUCMSiteDetailsDs.CUCMSiteDetailsRow r in cucms ) {
 
                 // A site's users are the UsersV rows whose filter equals its siteCode.
-                int u_c = DBTools.executeScalar( Configuration.connectionString, utsql, new SqlParameter( "@filter", r.siteCode ) );
-                CUCMSiteDetailsDb.updateSiteUserCount( r.siteCode, u_c );
+                int siteUserCount = DBTools.executeScalar( Configuration.connectionString, utsql, new SqlParameter( "@filter", r.siteCode ) );
+                CUCMSiteDetailsDb.updateSiteUserCount( r.siteCode, siteUserCount );
             }
 
             return res;

@@ -92,8 +92,7 @@ namespace App_Galmetra {
         /// </summary>
         public static void deleteAll() {
 
-            string sql = String.Format(
-                @" truncate table DataSources" );
+            string sql = @" truncate table DataSources";
 
             DBTools.executeNonQuery( Configuration.connectionString, sql );
         }

@@ -22,8 +22,7 @@ namespace App_Galmetra {
         /// </summary>
         public static void deleteAll() {
 
-            string sql = String.Format(
-                @" delete from DevicePool " );
+            string sql = @" delete from DevicePool ";
 
             DBTools.executeNonQuery( Configuration.connectionString, sql );
 

@@ -304,7 +304,7 @@ namespace App_Galmetra {
         public static void deleteAll() {
             Shared.DB.DBTools.executeNonQuery(
                 Configuration.connectionString,
-                string.Format(" truncate table LdapUsers " )
+                " truncate table LdapUsers "
             );
         }
     }

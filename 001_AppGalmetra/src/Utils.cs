@@ -298,25 +298,25 @@ namespace App_Galmetra
         private static Hashtable getExistingDevices(ArrayList deviceIds)
         {
             Hashtable ht = new Hashtable();
-            DeviceDs.DeviceDataTable _Device = DeviceDb.get();
-            for (int i = 0; i < _Device.Count; i++)
+            DeviceDs.DeviceDataTable devices = DeviceDb.get();
+            for (int i = 0; i < devices.Count; i++)
             {
                 Guid css = Guid.Empty;
-                if (_Device[i].callingSearchSpaceFk != Guid.Empty)
+                if (devices[i].callingSearchSpaceFk != Guid.Empty)
                 { 
-                    css = _Device[i].callingSearchSpaceFk;
+                    css = devices[i].callingSearchSpaceFk;
                 }
 
                 Guid devicePool = Guid.Empty;
-                if (_Device[i].devicePoolFk != Guid.Empty)
+                if (devices[i].devicePoolFk != Guid.Empty)
                 {
-                    devicePool = _Device[i].devicePoolFk;
+                    devicePool = devices[i].devicePoolFk;
                 }
 
                 String description = null;
-                if (_Device[i].description != null)
+                if (devices[i].description != null)
                 {
-                    description = _Device[i].description;
+                    description = devices[i].description;
                 }
 
                 int model = 0;
@@ -324,14 +324,14 @@ namespace App_Galmetra
                 {
                     // A model value that does not parse as an integer is left as 0, so such a
                     // device is still loaded rather than failing the whole read.
-                    model = int.Parse(_Device[i].model);
+                    model = int.Parse(devices[i].model);
                 }
                 catch (Exception)
                 {
                 }
 
                 // The values 1 and 0 are fixed constants for the fields the table does not store.
-                ht[_Device[i].pkid] = new Device(_Device[i].pkid, css, devicePool, model, 1, 0, _Device[i].name, description);
+                ht[devices[i].pkid] = new Device(devices[i].pkid, css, devicePool, model, 1, 0, devices[i].name, description);
 
             }
             return ht;
@@ -343,12 +343,12 @@ namespace App_Galmetra
         private static Hashtable getExistingDevicePools(ArrayList devicePoolsIds)
         {
             Hashtable ht = new Hashtable();
-            DevicePoolDs.DevicePoolDataTable _Device = DevicePoolDb.get();
-            for (int i = 0; i < _Device.Count; i++)
+            DevicePoolDs.DevicePoolDataTable devicePools = DevicePoolDb.get();
+            for (int i = 0; i < devicePools.Count; i++)
             {
                 // The region is not stored in the table, so it is always Guid.Empty here; see the
                 // comparison in refreshCMData.
-                ht[_Device[i].pkid] = new DevicePool(_Device[i].pkid, _Device[i].name, Guid.Empty);
+                ht[devicePools[i].pkid] = new DevicePool(devicePools[i].pkid, devicePools[i].name, Guid.Empty);
             }
             return ht;
         }
@@ -360,11 +360,11 @@ namespace App_Galmetra
         private static Hashtable getExistingCallingSearchSpaces(ArrayList cssIds)
         {
             Hashtable ht = new Hashtable();
-            CallingSearchSpaceDs.CallingSearchSpaceDataTable _Device = CallingSearchSpaceDb.get();
-            for (int i = 0; i < _Device.Count; i++)
+            CallingSearchSpaceDs.CallingSearchSpaceDataTable callingSearchSpaces = CallingSearchSpaceDb.get();
+            for (int i = 0; i < callingSearchSpaces.Count; i++)
             {
                 // The description is not stored, so it is always "" here.
-                ht[_Device[i].pkid] = new AVVID.AXL.CSS(_Device[i].pkid, _Device[i].name, "");
+                ht[callingSearchSpaces[i].pkid] = new AVVID.AXL.CSS(callingSearchSpaces[i].pkid, callingSearchSpaces[i].name, "");
             }
             return ht;
         }
@@ -597,9 +597,9 @@ namespace App_Galmetra
                                 }
                             }
                         }
-                        catch (Exception excLia)
+                        catch (Exception ex)
                         {
-                            Configuration.logger.LogError(excLia);
+                            Configuration.logger.LogError(ex);
                             allUserPagesRead = false;
                         }
 
@@ -641,11 +641,11 @@ namespace App_Galmetra
                 ArrayList prevUserIds = new ArrayList();
                 // Stored users whose guid was not recorded in this run are deleted. That covers
                 // users gone from every cluster and users that lost their numbers.
-                foreach (object userDeviceMapId in existingUsers.Keys)
+                foreach (object userId in existingUsers.Keys)
                 {
-                    if (userIDs.Contains("'" + userDeviceMapId.ToString() + "'" ) == false)
+                    if (userIDs.Contains("'" + userId.ToString() + "'" ) == false)
                     {
-                        prevUserIds.Add("'" + userDeviceMapId.ToString() + "'" );
+                        prevUserIds.Add("'" + userId.ToString() + "'" );
                     }
                 }
                 string[] prevIdsArray = (string[])prevUserIds.ToArray(typeof(string));
@@ -687,10 +687,10 @@ namespace App_Galmetra
         private static Hashtable getExistingLdapUsers()
         {
             Hashtable ht = new Hashtable();
-            App_Galmetra.DataModel.LdapUsersDs.LdapUsersDataTable _User = LdapUsersDb.get();
-            for (int i = 0; i < _User.Count; i++)
+            App_Galmetra.DataModel.LdapUsersDs.LdapUsersDataTable users = LdapUsersDb.get();
+            for (int i = 0; i < users.Count; i++)
             {
-                ht[_User[i].user_guid] = new AVVID.AXL.CSS(_User[i].user_guid, _User[i].sn, "");
+                ht[users[i].user_guid] = new AVVID.AXL.CSS(users[i].user_guid, users[i].sn, "");
             }
             return ht;
         }
@@ -702,11 +702,11 @@ namespace App_Galmetra
         private static Hashtable getExistingEndUserDeviceMaps()
         {
             Hashtable ht = new Hashtable();
-            App_Galmetra.DataModel.EndUserDeviceMapDs.EndUserDeviceMapDataTable _User = EndUserDeviceMapDb.get();
-            for (int i = 0; i < _User.Count; i++)
+            App_Galmetra.DataModel.EndUserDeviceMapDs.EndUserDeviceMapDataTable endUserDeviceMaps = EndUserDeviceMapDb.get();
+            for (int i = 0; i < endUserDeviceMaps.Count; i++)
             {
 
-                ht[_User[i].pkid] = new AVVID.AXL.CSS(_User[i].pkid, _User[i].fkEndUser.ToString(), "");
+                ht[endUserDeviceMaps[i].pkid] = new AVVID.AXL.CSS(endUserDeviceMaps[i].pkid, endUserDeviceMaps[i].fkEndUser.ToString(), "");
             }
             return ht;
         }
@@ -1171,7 +1171,7 @@ namespace App_Galmetra
                                         {
                                             // Only the first adspath value of the entry is used as
                                             // its key.
-                                            dnSearchResults.Add(String.Format("{0}", resultPropertyCollectionEnumerator.Current.ToString()), searchResult);
+                                            dnSearchResults.Add(resultPropertyCollectionEnumerator.Current.ToString(), searchResult);
                                             break;
                                         }
                                     }
@@ -1182,10 +1182,10 @@ namespace App_Galmetra
                     }
                 }
             }
-            catch (System.DirectoryServices.DirectoryServicesCOMException forR)
+            catch (System.DirectoryServices.DirectoryServicesCOMException ex)
             {
-                Configuration.logger.LogError("Directory Error: " + forR.Message);
-                sendStatus(String.Format("{0} Error: {1}.", dataSourceRow.dataSourceLabel, forR.Message));
+                Configuration.logger.LogError("Directory Error: " + ex.Message);
+                sendStatus(String.Format("{0} Error: {1}.", dataSourceRow.dataSourceLabel, ex.Message));
                 System.Threading.Thread.Sleep(5000);
             }
             return dnSearchResults;
@@ -1295,16 +1295,16 @@ namespace App_Galmetra
                         int maxLength = userToAdd.Table.Columns[recordColumn].MaxLength;
                         // Values longer than the column are cut to MaxLength - 1 characters by
                         // getScProperty.
-                        string result2 = getScProperty(result, ldapColumn, "", maxLength);
+                        string columnValue = getScProperty(result, ldapColumn, "", maxLength);
                         // second check to see if any of the data changed
                         if ((!userChanged) && !newUser)
                         {
                             // Change detection is a plain string compare against the stored row,
                             // made until the first difference is found.
-                            if (result2 != existingLdapUser[recordColumn].ToString())
+                            if (columnValue != existingLdapUser[recordColumn].ToString())
                                 userChanged = true;
                         }
-                        userToAdd[recordColumn] = result2;
+                        userToAdd[recordColumn] = columnValue;
                     }
                     
                     // attr1 to attr12 are always reset to empty for directory users.
@@ -1613,9 +1613,9 @@ namespace App_Galmetra
         {
             String propertyValue = String.Empty;
 
-            foreach (Object myCollection in sc.Properties[property])
+            foreach (Object value in sc.Properties[property])
             {
-                propertyValue = (String)myCollection;
+                propertyValue = (String)value;
                 if (propertyValue.Length > maxLength)
                     propertyValue = propertyValue.Substring(0, maxLength - 1);
                 if (propertyValue != String.Empty)
@@ -1633,7 +1633,7 @@ namespace App_Galmetra
         {
             if (de.Properties[property].Count != 0)
             {
-                String propertyValue = (String)de.Properties[property].Value.ToString();
+                String propertyValue = de.Properties[property].Value.ToString();
                 if (propertyValue.Length > maxLength)
                     propertyValue = propertyValue.Substring(0, maxLength - 1);
                 return propertyValue;
@@ -1714,8 +1714,6 @@ namespace App_Galmetra
             {
                 foreach (DirectoryRowDs.DirectoryRowRow directoryRow in DirectoryRowDb.getDirectoryRows("", null))
                 {
-                    DirectoryRowDs.DirectoryRowRow tmpDirectoryRow = new DirectoryRowDs().DirectoryRow.NewDirectoryRowRow();
-
                     DirectoryRowDb.update(calculateCustomCodes(directoryRow, directoryRow.directoryID));
 
                 }
