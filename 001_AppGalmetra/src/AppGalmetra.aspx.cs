@@ -120,8 +120,8 @@ using System.Data.SqlTypes;
 				TenantSiteMapDs.TenantSiteMapRow siteMapRow = TenantSiteMapDb.getPhoneSiteData(deviceName);
 				if (siteMapRow != null)
 				{
-					tenantID = (SqlInt32)siteMapRow.tenantFk;
-					siteFk = (SqlGuid)siteMapRow.siteFk;
+					tenantID = siteMapRow.tenantFk;
+					siteFk = siteMapRow.siteFk;
 				}
 				if (TenantDb.UNKNOWN_TENANT == tenantID)
 				{
@@ -270,7 +270,7 @@ using System.Data.SqlTypes;
 								if (dtCucmSite.Count != 0)
 									prefix = dtCucmSite[0].prefix;
 							}
-							Configuration.logger.LogDebug(string.Format("Prefixing: callerPhone: {0}, callerCluster = {1}, destCluster = {2}, prefix = {3}", deviceName, callerClusterNumber.ToString(), dtDevice[0].clusterNumber.ToString(), prefix.ToString()));
+							Configuration.logger.LogDebug(string.Format("Prefixing: callerPhone: {0}, callerCluster = {1}, destCluster = {2}, prefix = {3}", deviceName, callerClusterNumber.ToString(), dtDevice[0].clusterNumber.ToString(), prefix));
 						}
 					}
 				}
@@ -281,7 +281,7 @@ using System.Data.SqlTypes;
 					{
 						prefix = dtCucmSite[0].prefix;
 					} 
-					Configuration.logger.LogDebug(string.Format("Prefixing: callerPhone: {0}, callerCluster = {1}, destCluster = {2}, prefix = {3}", deviceName, callerClusterNumber.ToString(), dtCucmSite[0].clusterNumber.ToString(), prefix.ToString()));
+					Configuration.logger.LogDebug(string.Format("Prefixing: callerPhone: {0}, callerCluster = {1}, destCluster = {2}, prefix = {3}", deviceName, callerClusterNumber.ToString(), dtCucmSite[0].clusterNumber.ToString(), prefix));
 				}
 				
 				// The special replacement runs last, so it overrides any prefix chosen by the
@@ -297,7 +297,7 @@ using System.Data.SqlTypes;
 						dtCucmSite = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", Configuration.miroRioClusterNumber));
 						prefix = dtCucmSite[0].prefix;
 					}
-					Configuration.logger.LogDebug(string.Format("Prefixing (set special prefix MiroRio): callerCluster = {0}, destLDAP = {1}, prefix = {2}", callerClusterNumber.ToString(), v[i]["dataSource_guid"].ToString(), prefix.ToString()));
+					Configuration.logger.LogDebug(string.Format("Prefixing (set special prefix MiroRio): callerCluster = {0}, destLDAP = {1}, prefix = {2}", callerClusterNumber.ToString(), v[i]["dataSource_guid"].ToString(), prefix));
 				}
 
 				// When the search yields exactly one user, the phone is redirected straight to

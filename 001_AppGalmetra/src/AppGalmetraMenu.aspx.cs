@@ -17,9 +17,6 @@ namespace App_Galmetra
 			return String.Format("http://{0}/{1}/PhonePages/AppGalmetraMenu.aspx",
 						host, Configuration.virtualDirectory);
 		}
-		/// <summary>
-		/// Static field, so it is shared across concurrent requests.
-		/// </summary>
 		private string host="";
 
 		/// <summary>
@@ -51,8 +48,8 @@ namespace App_Galmetra
 				TenantSiteMapDs.TenantSiteMapRow siteMapRow = TenantSiteMapDb.getPhoneSiteData(deviceNameToGetSiteData);
 				if (siteMapRow != null)
 				{
-					tenantID = (System.Data.SqlTypes.SqlInt32)siteMapRow.tenantFk;
-					siteFk = (System.Data.SqlTypes.SqlGuid)siteMapRow.siteFk;
+					tenantID = siteMapRow.tenantFk;
+					siteFk = siteMapRow.siteFk;
 				}
 				
 				if (TenantDb.UNKNOWN_TENANT == tenantID)

@@ -344,9 +344,9 @@ namespace App_Galmetra
                     if (phoneCaps.canDisplayPNGImage)
                     {
                         Configuration.logger.LogDebug(String.Format("Set UseGraphicFileMenu for phone model {0}", model));
-                        int screenWidth = (phoneCaps.screenWidth == 498 || phoneCaps.screenHeight <= 140) ? 0 : 24;
-                        int screenHeight = (phoneCaps.screenWidth == 498 || phoneCaps.screenHeight <= 140) ? 0 : 16;
-                        menu.UseGraphicFileMenu(String.Format("http://{0}/{1}/PhonePages/GetDirectoryMessage.aspx?model={2}", host, Configuration.virtualDirectory, model), screenHeight, screenWidth);
+                        int yoffset = (phoneCaps.screenWidth == 498 || phoneCaps.screenHeight <= 140) ? 0 : 24;
+                        int xoffset = (phoneCaps.screenWidth == 498 || phoneCaps.screenHeight <= 140) ? 0 : 16;
+                        menu.UseGraphicFileMenu(String.Format("http://{0}/{1}/PhonePages/GetDirectoryMessage.aspx?model={2}", host, Configuration.virtualDirectory, model), xoffset, yoffset);
                     }
                 }
             }
@@ -544,13 +544,13 @@ namespace App_Galmetra
                 string prefix = "";
                 string firstName = PhoneUtils.phoneEncodeXML(users.Rows[i]["FirstName"].ToString());
                 string lastName = PhoneUtils.phoneEncodeXML(users.Rows[i]["LastName"].ToString());
-                string fullName = PhoneUtils.phoneEncodeXML(users.Rows[i]["filter"].ToString());
-                DataModel.CUCMSiteDetailsDs.CUCMSiteDetailsDataTable user = CUCMSiteDetailsDb.get(new SqlParameter("@siteCode", fullName));
+                string siteCodeFilter = PhoneUtils.phoneEncodeXML(users.Rows[i]["filter"].ToString());
+                DataModel.CUCMSiteDetailsDs.CUCMSiteDetailsDataTable dtCucmSite = CUCMSiteDetailsDb.get(new SqlParameter("@siteCode", siteCodeFilter));
 
                 if (Configuration.showLocationDetails)
                 {
-                    if (user.Rows.Count != 0)
-                        location = user[0].location;
+                    if (dtCucmSite.Rows.Count != 0)
+                        location = dtCucmSite[0].location;
                 }
 
                 if (clusterNumber != 0 && useCrossClusterPrefixing() && Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_DC)
@@ -565,26 +565,26 @@ namespace App_Galmetra
                         {
                             if (clusterNumber != destDevices[0].clusterNumber)
                             {
-                                user = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", destDevices[0].clusterNumber));
-                                if (user.Count != 0)
-                                    prefix = user[0].prefix;
+                                dtCucmSite = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", destDevices[0].clusterNumber));
+                                if (dtCucmSite.Count != 0)
+                                    prefix = dtCucmSite[0].prefix;
                             }
 
                             Configuration.logger.LogDebug(String.Format("Prefixing: callerCluster = {0}, destCluster = {1}, prefix = {2}",
-                                clusterNumber.ToString(), destDevices[0].clusterNumber.ToString(), prefix.ToString()));
+                                clusterNumber.ToString(), destDevices[0].clusterNumber.ToString(), prefix));
                         }
                     }
                 }
                 else
                 {
-                    if (userSiteCode != "" && user.Count != 0 && useCrossClusterPrefixing())
+                    if (userSiteCode != "" && dtCucmSite.Count != 0 && useCrossClusterPrefixing())
                     {
-                        if (clusterNumber != user[0].clusterNumber)
+                        if (clusterNumber != dtCucmSite[0].clusterNumber)
                         {
-                            prefix = user[0].prefix;
+                            prefix = dtCucmSite[0].prefix;
                         }
                         Configuration.logger.LogDebug(String.Format("Prefixing: callerCluster = {0}, destCluster = {1}, prefix = {2}",
-                            clusterNumber.ToString(), user[0].clusterNumber.ToString(), prefix.ToString()));
+                            clusterNumber.ToString(), dtCucmSite[0].clusterNumber.ToString(), prefix));
                     }
                 }
 
@@ -598,12 +598,12 @@ namespace App_Galmetra
                     else if (clusterNumber != Configuration.miroRioClusterNumber &&
                         users.Rows[i]["dataSource_guid"].ToString() != Configuration.miroRioDataSourceToReplace)
                     {
-                        user = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", Configuration.miroRioClusterNumber));
-                        prefix = user[0].prefix;
+                        dtCucmSite = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", Configuration.miroRioClusterNumber));
+                        prefix = dtCucmSite[0].prefix;
                     }
 
                     Configuration.logger.LogDebug(String.Format("Prefixing (set special prefix MiroRio): callerCluster = {0}, destLDAP = {1}, prefix = {2}",
-                                    clusterNumber.ToString(), users.Rows[i]["dataSource_guid"].ToString(), prefix.ToString()));
+                                    clusterNumber.ToString(), users.Rows[i]["dataSource_guid"].ToString(), prefix));
                 }
 
 
@@ -697,9 +697,8 @@ namespace App_Galmetra
 
             for (int i = start; i < users.Rows.Count && i < end; i++)
             {
-                string fullName = PhoneUtils.phoneEncodeXML(users.Rows[i]["" + field].ToString());
+                string fullName = PhoneUtils.phoneEncodeXML(users.Rows[i][field].ToString());
                 string url = CustomDirNumberList.getUrl(host, directoryID, int.Parse(users.Rows[i]["id"].ToString()));
-                CiscoIPMenuItem newUsr = new CiscoIPMenuItem(fullName, url);
 
                 menu.AddItem(fullName, url);
             }

@@ -58,7 +58,7 @@ namespace App_Galmetra
           // A single-site install has no tenants, while a multi-tenant install starts as unknown
           // and must be resolved from the phone's site mapping.
           SqlInt32 tenantID;
-          if (Configuration.siteType == 0)
+          if (Configuration.siteType == SITE_TYPE.NO_TENANT)
           {
               tenantID = TenantDb.NO_TENANT;
           }

@@ -138,8 +138,8 @@ namespace App_Galmetra
 
             // Local photo names join givenName, initials and sn with no separator, e.g.
             // "JohnASmith.png" under Configuration.path\UserImages.
-            string userDirectory =  Configuration.path + @"\UserImages\" +  e.Item["givenName"].ToString() + e.Item["initials"].ToString() + e.Item["sn"].ToString() + ".png";
-            string userDirectoryJpeg =  Configuration.path + @"\UserImages\" +  e.Item["givenName"].ToString() + e.Item["initials"].ToString() + e.Item["sn"].ToString() + ".jpg"; 
+            string userImgPNGLocation =  Configuration.path + @"\UserImages\" +  e.Item["givenName"].ToString() + e.Item["initials"].ToString() + e.Item["sn"].ToString() + ".png";
+            string userImgJPGLocation =  Configuration.path + @"\UserImages\" +  e.Item["givenName"].ToString() + e.Item["initials"].ToString() + e.Item["sn"].ToString() + ".jpg"; 
 
             // Photo priority is: a directory photo (jpegPhoto or thumbnailPhoto) served by
             // DisplayPhoto.aspx keyed on user_guid, then the local PNG, then the local JPG, then
@@ -149,12 +149,12 @@ namespace App_Galmetra
                 string ldapPicture = "DisplayPhoto.aspx?dn=" + e.Item["user_guid"].ToString(); 
                 userImg.ImageUrl = ldapPicture;
                 }
-            else if (File.Exists(userDirectory))
+            else if (File.Exists(userImgPNGLocation))
                 {
                 // This URL must build the same file name as the path checked above.
                 userImg.ImageUrl = "UserImages/" + e.Item["givenName"].ToString() + e.Item["initials"].ToString() + e.Item["sn"].ToString() + ".png";
                 }
-            else if(File.Exists(userDirectoryJpeg))
+            else if(File.Exists(userImgJPGLocation))
                 {
                 userImg.ImageUrl = "UserImages/" + e.Item["givenName"].ToString() + e.Item["initials"].ToString() + e.Item["sn"].ToString() + ".jpg";
                 }

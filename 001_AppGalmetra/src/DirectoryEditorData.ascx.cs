@@ -135,7 +135,7 @@ namespace App_Galmetra
                     }
                 } catch (SqlException sqlEx) {
                     Configuration.logger.LogError(sqlEx.ToString());
-                    Configuration.logger.LogError(script.ToString());
+                    Configuration.logger.LogError(script);
                     errorMessage.Text = "Error: " + sqlEx.Message;
                     return;
                 }

@@ -112,7 +112,7 @@ namespace App_Galmetra
 
             if (Request["clusterNumber"] != null && alterNumbers())
             {
-                int clusterNumber = int.Parse(Request["clusterNumber"].ToString());
+                int clusterNumber = int.Parse(Request["clusterNumber"]);
 
                 foreach (App_Galmetra.DataModel.LdapUsersDs.LdapUsersRow row in ludt)
                 {

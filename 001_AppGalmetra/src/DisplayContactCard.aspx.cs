@@ -47,7 +47,7 @@ namespace App_Galmetra
 
                 if (Request["name"] != null)
                 {
-                    name = Request["name"].ToString();
+                    name = Request["name"];
                 }
 
                 if (Request["details"] != null)
@@ -128,24 +128,24 @@ namespace App_Galmetra
                 if (!ludt[0].IsjpegPhotoNull())
                 {
                     //show the image specified in the JPEG Image attribute
-                    byte[] ss = CiscoImage.createImage(
+                    byte[] cardImage = CiscoImage.createImage(
                                 userName,
                                 userInformation, "", imageTemplate,
                                 phoneType, true, false, ImageFormat.Png, "",
                                 Configuration.path + "/ribbon/images/sa_logo16.png", "",
                                 Configuration.path, ludt[0].jpegPhoto);
-                    Response.BinaryWrite(ss);
+                    Response.BinaryWrite(cardImage);
                 }
                 else if (!ludt[0].IsthumbnailPhotoNull())
                 {
                     //show the image specified in the Thumbnail attribute
-                    byte[] ss = CiscoImage.createImage(
+                    byte[] cardImage = CiscoImage.createImage(
                                 userName,
                                 userInformation, "", imageTemplate,
                                 phoneType, true, false, ImageFormat.Png, "",
                                 Configuration.path + "/ribbon/images/sa_logo16.png", "",
                                 Configuration.path, ludt[0].thumbnailPhoto);
-                    Response.BinaryWrite(ss);
+                    Response.BinaryWrite(cardImage);
                 }
                 else if (File.Exists(userImgPNGLocation) || File.Exists(userImgJPGLocation))
                 {
@@ -153,7 +153,7 @@ namespace App_Galmetra
                     String fileLoc = File.Exists(userImgPNGLocation) ? userImgPNGLocation : userImgJPGLocation;
                     //there is no image attribute for this user, show the image
                     //in the UserImages folder
-                    byte[] ss = CiscoImage.createImage(
+                    byte[] cardImage = CiscoImage.createImage(
                                 userName,
                                 userInformation,
                                 fileLoc, imageTemplate,
@@ -161,7 +161,7 @@ namespace App_Galmetra
                                 Configuration.path + "/ribbon/images/sa_logo16.png", "",
                                 Configuration.path,
                                 new byte[] { });
-                    Response.BinaryWrite(ss);
+                    Response.BinaryWrite(cardImage);
                 }
                 else //there is no image for this user, show the default image
                 {

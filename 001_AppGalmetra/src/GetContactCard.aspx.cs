@@ -39,7 +39,7 @@ namespace App_Galmetra
                 }
                 if (Request["name"] != null)
                 {
-                    name = Request["name"].ToString();
+                    name = Request["name"];
                 }
 
                 if (Request["details"] != null)

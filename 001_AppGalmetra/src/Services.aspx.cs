@@ -349,11 +349,11 @@ namespace App_Galmetra
                 Grid1.DataBind();
 
                 #region ds
-                App_Galmetra.DataModel.DataSourcesDs.DataSourcesDataTable ldU;
-                ldU = DataSourcesDb.get();
+                App_Galmetra.DataModel.DataSourcesDs.DataSourcesDataTable dataSources;
+                dataSources = DataSourcesDb.get();
 
-                DataView ldDV = new DataView(ldU, "", "dataSource_guid", DataViewRowState.OriginalRows);
-                Grid2.DataSource = ldDV;
+                DataView dataSourcesView = new DataView(dataSources, "", "dataSource_guid", DataViewRowState.OriginalRows);
+                Grid2.DataSource = dataSourcesView;
                 Grid2.DataBind();
                 #endregion
 
@@ -421,9 +421,9 @@ namespace App_Galmetra
                 }
                 else if (newPassword.Text == newPassword2.Text)
                 {
-                    string s = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(newPassword.Text, "SHA1");
+                    string passwordHash = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(newPassword.Text, "SHA1");
                     
-                    SecurityDb.updateUserByName(Configuration.cmNtAdminUser, s, SqlInt32.Null);
+                    SecurityDb.updateUserByName(Configuration.cmNtAdminUser, passwordHash, SqlInt32.Null);
                 }
                 else
                 {

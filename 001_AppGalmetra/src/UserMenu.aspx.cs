@@ -44,10 +44,10 @@ namespace App_Galmetra
           name = "";
 
           if (Request["prefix"] != null)
-            prefix = Request["prefix"].ToString();
+            prefix = Request["prefix"];
 
           if (Request["name"] != null)
-                name = Request["name"].ToString();
+                name = Request["name"];
 
 
           Utils.writeXMLToPhone(UserMenu.getUserMenu(userId), false);
@@ -150,7 +150,7 @@ namespace App_Galmetra
         // Cross-cluster prefixing is applied separately for each number kind, depending on its
         // configuration flag.
         string pre = Configuration.useCrossClusterPrefixing1 ? prefix : "";
-        if (user.officePhoneNumber.ToString().Trim() != "")
+        if (user.officePhoneNumber.Trim() != "")
         {
             // When this replacement mode is on and the prefix is exactly "*****", the last 5
             // digits of the mobile number are returned with no prefix or pattern.
@@ -181,7 +181,7 @@ namespace App_Galmetra
     private static string getMobilePhoneNumber(UsersVDs.UsersVRow user)
     {
         string pre = Configuration.useCrossClusterPrefixing2 ? prefix : "";
-        if (user.mobilePhoneNumber.ToString().Trim() != "")
+        if (user.mobilePhoneNumber.Trim() != "")
         {
             string res = simplifyPhoneNumber(user.mobilePhoneNumber);
             if (Configuration.reduceDigits2 != 0)
@@ -198,7 +198,7 @@ namespace App_Galmetra
     private static string getOtherPhoneNumber(UsersVDs.UsersVRow user)
     {
         string pre = Configuration.useCrossClusterPrefixing3 ? prefix : "";
-        if (user.otherPhoneNumber.ToString().Trim() != "")
+        if (user.otherPhoneNumber.Trim() != "")
         {
             string res = simplifyPhoneNumber(user.otherPhoneNumber);
             if (Configuration.reduceDigits3 != 0)

@@ -24,24 +24,24 @@ namespace App_Galmetra.PhonePages
                 // converts to 0.
                 PhoneCapabilities phoneCapabilities = new PhoneCapabilities(PhoneTypeUtils.getPhoneTypeFromModelNumber(Convert.ToInt32(Request["model"]),PhoneType.PhoneTypeCisco));
                     
-                float deltaWidth,deltaHeight;
+                float deltaHeight,deltaWidth;
                 // Only screens exactly 498 wide use the full size. Every other model gets a
                 // slightly smaller image.
                 if (phoneCapabilities.screenWidth == 498)
                     {
-                    deltaWidth = 0; deltaHeight = 0;
+                    deltaHeight = 0; deltaWidth = 0;
                     }  
                 else
                     {
-                    deltaWidth = 26; deltaHeight=18;
+                    deltaHeight = 26; deltaWidth=18;
                     }                    
                 // calculate the top/bottom height of 1 line = screen/lines per screen
                 float lineHeight = phoneCapabilities.screenHeight / 24f;
                 // allow maximum font height
                 int maxFontSize = (int)(2.5f * lineHeight);
                 // Example: screenHeight 240 gives lineHeight 10 and maxFontSize 25.
-                int width = phoneCapabilities.screenWidth - (int)deltaHeight;
-                int height = phoneCapabilities.screenHeight - (int)deltaWidth;
+                int width = phoneCapabilities.screenWidth - (int)deltaWidth;
+                int height = phoneCapabilities.screenHeight - (int)deltaHeight;
                 
                 Bitmap png = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 using (Graphics g = Graphics.FromImage(png))
@@ -52,8 +52,8 @@ namespace App_Galmetra.PhonePages
 
                     // The message takes the top 72% of the drawn height, inset by one lineHeight.
                     // The footer starts 4 pixels below it and takes the remaining 28%.
-                    RectangleF areaMessage = new RectangleF(lineHeight, lineHeight, phoneCapabilities.screenWidth - deltaHeight - 2 * lineHeight, (phoneCapabilities.screenHeight - deltaWidth) * 0.72f - lineHeight);
-                    RectangleF areaFooter = new RectangleF(lineHeight, (phoneCapabilities.screenHeight - deltaWidth) * 0.72f + 4 , phoneCapabilities.screenWidth - deltaHeight - lineHeight, (phoneCapabilities.screenHeight - deltaWidth) * 0.28f - lineHeight);
+                    RectangleF areaMessage = new RectangleF(lineHeight, lineHeight, phoneCapabilities.screenWidth - deltaWidth - 2 * lineHeight, (phoneCapabilities.screenHeight - deltaHeight) * 0.72f - lineHeight);
+                    RectangleF areaFooter = new RectangleF(lineHeight, (phoneCapabilities.screenHeight - deltaHeight) * 0.72f + 4 , phoneCapabilities.screenWidth - deltaWidth - lineHeight, (phoneCapabilities.screenHeight - deltaHeight) * 0.28f - lineHeight);
 
                     // Each text is sized on its own, so message and footer can end up in different
                     // font sizes.
