@@ -17,7 +17,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The configuration wizard's pages as Main_.install creates them, driven with the stand-ins'
+	/// The configuration wizard's pages as Program.install creates them, driven with the stand-ins'
 	/// values. The settings, the LDAP source and cluster 1 are put back afterwards, and the users
 	/// view made again for them.
 	/// </summary>
@@ -40,7 +40,7 @@ namespace Tests
 
 		public void Dispose()
 		{
-			foreach (Form page in pages.Concat(new Form[] { Main_.selectLicense }).Where(page => page != null))
+			foreach (Form page in pages.Concat(new Form[] { Program.selectLicense }).Where(page => page != null))
 			{
 				page.Dispose();
 			}
@@ -63,23 +63,23 @@ namespace Tests
 
 		static TemplateNew[] pages
 		{
-			get { return new TemplateNew[] { Main_.dataSourceTypeForm, Main_.sqlSelectDataSourceForm, Main_.sqlSelectColumnsForm, Main_.adSelectDataDestinationForm, Main_.adSelectADInfoForm, Main_.adSelectColumnsForm, Main_.callManagerInfoForm, Main_.miscellaneousForm }; }
+			get { return new TemplateNew[] { Program.dataSourceTypeForm, Program.sqlSelectDataSourceForm, Program.sqlSelectColumnsForm, Program.adSelectDataDestinationForm, Program.adSelectADInfoForm, Program.adSelectColumnsForm, Program.callManagerInfoForm, Program.miscellaneousForm }; }
 		}
 
 		/// <summary>
-		/// The pages as Main_.install creates them before Application.Run.
+		/// The pages as Program.install creates them before Application.Run.
 		/// </summary>
 		static void install()
 		{
-			Main_.selectLicense = new SelectLicense("App-Galmetra", Configuration.path);
-			Main_.dataSourceTypeForm = new DataSourceTypeForm();
-			Main_.sqlSelectDataSourceForm = new SQLSelectDataSourceForm();
-			Main_.sqlSelectColumnsForm = new SQLSelectColumnsForm();
-			Main_.adSelectDataDestinationForm = new ADSelectDataDestinationForm();
-			Main_.adSelectADInfoForm = new ADSelectADInfoForm();
-			Main_.adSelectColumnsForm = new ADSelectColumnsForm();
-			Main_.callManagerInfoForm = new CallManagerInfoForm();
-			Main_.miscellaneousForm = new MiscellaneousForm();
+			Program.selectLicense = new SelectLicense("App-Galmetra", Configuration.path);
+			Program.dataSourceTypeForm = new DataSourceTypeForm();
+			Program.sqlSelectDataSourceForm = new SQLSelectDataSourceForm();
+			Program.sqlSelectColumnsForm = new SQLSelectColumnsForm();
+			Program.adSelectDataDestinationForm = new ADSelectDataDestinationForm();
+			Program.adSelectADInfoForm = new ADSelectADInfoForm();
+			Program.adSelectColumnsForm = new ADSelectColumnsForm();
+			Program.callManagerInfoForm = new CallManagerInfoForm();
+			Program.miscellaneousForm = new MiscellaneousForm();
 		}
 
 		/// <summary>
@@ -98,15 +98,15 @@ namespace Tests
 		TemplateNew destination()
 		{
 			install();
-			Main_.dataSourceTypeForm.Show();
-			TemplateNew page = next(Main_.dataSourceTypeForm);
-			Assert.Same(Main_.adSelectDataDestinationForm, page);
+			Program.dataSourceTypeForm.Show();
+			TemplateNew page = next(Program.dataSourceTypeForm);
+			Assert.Same(Program.adSelectDataDestinationForm, page);
 			return next(page, "sqlServerName", "127.0.0.1", "sqlInstanceName", "MeldaLorEnt", "sqlDatabaseName", Configuration.sqlDatabase);
 		}
 
 		TemplateNew callManager(TemplateNew page)
 		{
-			Assert.Same(Main_.callManagerInfoForm, page);
+			Assert.Same(Program.callManagerInfoForm, page);
 			return next(page, "callManagerAddress", "127.0.0.1", "cmAdminUser", cluster.userName, "cmAdminPassword", cluster.password, "cmVersion", "10");
 		}
 
@@ -127,11 +127,11 @@ namespace Tests
 			LdapUsersDb.deleteAll();
 
 			TemplateNew page = destination();
-			Assert.Same(Main_.adSelectADInfoForm, page);
+			Assert.Same(Program.adSelectADInfoForm, page);
 			page = next(page, "adDomainName", "galmetra.test", "adServerAddress", "127.0.0.1:3389", "adUserName", source.userName, "adUserPassword", source.password);
-			Assert.Same(Main_.adSelectColumnsForm, page);
+			Assert.Same(Program.adSelectColumnsForm, page);
 			page = callManager(next(page, "firstNameColumn", "givenName", "lastNameColumn", "sn", "officePhoneColumn", "telephoneNumber", "otherPhoneColumn", "", "filterColumn", "l", "filterType", "Alpha", "filterColumnLabel", "City"));
-			Assert.Same(Main_.miscellaneousForm, page);
+			Assert.Same(Program.miscellaneousForm, page);
 			Assert.Equal(new[] { "127.0.0.1:3389", "l", "null", "City" }, new[] { Configuration.adServerAddress, Configuration.filterColumn, Configuration.otherPhoneColumn, Configuration.filterPrompt });
 			Assert.Equal(source.password, DataSourcesDb.get(new SqlParameter("@dataSource_guid", source.dataSource_guid))[0].password);
 
@@ -149,9 +149,9 @@ namespace Tests
 			DBTools.executeNonQuery(Configuration.connectionString, "update CUCMSiteDetails set password = 'wrong' where clusterNumber = 1");
 
 			TemplateNew page = destination();
-			Assert.Same(Main_.adSelectColumnsForm, page);
+			Assert.Same(Program.adSelectColumnsForm, page);
 			page = callManager(next(page, "firstNameColumn", "givenName", "lastNameColumn", "sn", "officePhoneColumn", "telephoneNumber", "filterColumn", "department", "filterType", "Alpha", "filterColumnLabel", "Dept"));
-			Assert.Same(Main_.miscellaneousForm, page);
+			Assert.Same(Program.miscellaneousForm, page);
 			CUCMSiteDetailsDs.CUCMSiteDetailsRow written = CUCMSiteDetailsDb.get(new SqlParameter("@clusterNumber", 1))[0];
 			Assert.Equal(new object[] { "127.0.0.1", cluster.userName, cluster.password, 10 }, new object[] { written.address, written.userName, written.password, written.cucmVersion });
 
@@ -178,13 +178,13 @@ namespace Tests
 			Configuration.sqlSourceDB = "";
 
 			install();
-			Main_.dataSourceTypeForm.Show();
-			TemplateNew page = next(Main_.dataSourceTypeForm);
-			Assert.Same(Main_.sqlSelectDataSourceForm, page);
+			Program.dataSourceTypeForm.Show();
+			TemplateNew page = next(Program.dataSourceTypeForm);
+			Assert.Same(Program.sqlSelectDataSourceForm, page);
 			page = next(page, "sqlDatabaseName", "HRSource", "sqlTableViewName", "Employees");
-			Assert.Same(Main_.sqlSelectColumnsForm, page);
+			Assert.Same(Program.sqlSelectColumnsForm, page);
 			page = next(page, "idColumn", "EmployeeID", "firstNameColumn", "GivenName", "lastNameColumn", "Surname", "officePhoneColumn", "Extension", "filterColumn", Configuration.NO_OTHER_FILTER);
-			Assert.Same(Main_.callManagerInfoForm, page);
+			Assert.Same(Program.callManagerInfoForm, page);
 
 			Utils.refreshCMData(true, false);
 			Assert.Equal(new[] { "Kane, Ann", "Karlsson, Bo", "Kato, Chiyo" }, users(Site.get("PhonePages/AppGalmetra.aspx?name=SEP001122334455&p2=Ka")));
@@ -196,9 +196,9 @@ namespace Tests
 			string file = Path.GetTempFileName();
 			File.WriteAllText(file, "<license applicationName=\"App-Galmetra\" authenticationKey=\"0 1 2 3 4 5 6 7\"><parameter label=\"Type\" name=\"Type\" value=\"Production\"/></license>");
 			install();
-			Main_.selectLicense.Show();
-			Main_.selectLicense.Controls.Find("licenseFile", true)[0].Text = file;
-			Assert.Equal(new[] { "The license is not valid. Please contact MeldaLor to get another license." }, MessageBoxes.answer(Main_.selectLicense.btnNext.PerformClick));
+			Program.selectLicense.Show();
+			Program.selectLicense.Controls.Find("licenseFile", true)[0].Text = file;
+			Assert.Equal(new[] { "The license is not valid. Please contact MeldaLor to get another license." }, MessageBoxes.answer(Program.selectLicense.btnNext.PerformClick));
 			Assert.False(File.Exists(Path.Combine(Configuration.path, "MeldaLor.license")));
 			File.Delete(file);
 		}
@@ -212,7 +212,7 @@ namespace Tests
 			try
 			{
 				Process.Start("cp", String.Format("-r \"{0}/.run/registry\" \"{0}/.run/webapps\" \"{1}\"", Site.Root, scratch)).WaitForExit();
-				ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(Main_).Assembly.Location + "\" -remove") { UseShellExecute = false };
+				ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\" -remove") { UseShellExecute = false };
 				start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(scratch, "registry");
 				start.EnvironmentVariables["MONO_FCGI_APPCONFIGDIR"] = Path.Combine(scratch, "webapps");
 				Process.Start(start).WaitForExit();

@@ -69,7 +69,7 @@ namespace AppGalmetraConfiguration
 
 		private void back_Click(object sender, EventArgs e)
 		{
-			moveTo(Main_.adSelectDataDestinationForm);
+			moveTo(Program.adSelectDataDestinationForm);
 		}
 
 		private void next_Click(object sender, EventArgs e)
@@ -77,7 +77,7 @@ namespace AppGalmetraConfiguration
 			if (validateFields())
 			{
 				saveFields();
-				moveTo(Main_.adSelectColumnsForm);
+				moveTo(Program.adSelectColumnsForm);
 			}
 		}
 	}

@@ -86,9 +86,9 @@ namespace AppGalmetraConfiguration
 		private void back_Click(object sender, EventArgs e)
 		{
 			if (Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_AD)
-				moveTo(Main_.adSelectADInfoForm);
+				moveTo(Program.adSelectADInfoForm);
 			else
-				moveTo(Main_.adSelectDataDestinationForm);
+				moveTo(Program.adSelectDataDestinationForm);
 		}
 
 		private void next_Click(object sender, EventArgs e)
@@ -97,7 +97,7 @@ namespace AppGalmetraConfiguration
 			{
 				saveFields();
 				Configure.getInstance(this).configureSQL(false);
-				moveTo(Main_.callManagerInfoForm);
+				moveTo(Program.callManagerInfoForm);
 			}
 		}
 	}

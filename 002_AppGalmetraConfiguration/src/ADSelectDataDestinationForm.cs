@@ -68,7 +68,7 @@ namespace AppGalmetraConfiguration
 
 		private void back_Click(object sender, EventArgs e)
 		{
-			moveTo(Main_.dataSourceTypeForm);
+			moveTo(Program.dataSourceTypeForm);
 		}
 
 		private void next_Click(object sender, EventArgs e)
@@ -79,9 +79,9 @@ namespace AppGalmetraConfiguration
 				Configure.getInstance(this).configureSQL(false);
 				// Call Manager users need no directory server.
 				if (Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_AD)
-					moveTo(Main_.adSelectADInfoForm);
+					moveTo(Program.adSelectADInfoForm);
 				else
-					moveTo(Main_.adSelectColumnsForm);
+					moveTo(Program.adSelectColumnsForm);
 			}
 		}
 	}

@@ -74,9 +74,9 @@ namespace AppGalmetraConfiguration
 		private void back_Click(object sender, EventArgs e)
 		{
 			if (Configuration.dataSourceType == Configuration.DATASOURCE_TYPE_SQL)
-				moveTo(Main_.sqlSelectColumnsForm);
+				moveTo(Program.sqlSelectColumnsForm);
 			else
-				moveTo(Main_.adSelectColumnsForm);
+				moveTo(Program.adSelectColumnsForm);
 		}
 
 		private void next_Click(object sender, EventArgs e)
@@ -84,7 +84,7 @@ namespace AppGalmetraConfiguration
 			if (validateFields())
 			{
 				saveFields();
-				moveTo(Main_.miscellaneousForm);
+				moveTo(Program.miscellaneousForm);
 			}
 		}
 	}

@@ -20,7 +20,7 @@ namespace AppGalmetraConfiguration
         public DataSourceTypeForm()
         {
             InitializeComponent();
-            this.Text = string.Format("{0} Configuration", "App-Galmetra");
+            this.Text = string.Format("{0} Configuration", Configuration.APPLICATION_NAME);
 
             title.Text = "Data Source Type";
             btnBack.Enabled = false;
@@ -97,7 +97,7 @@ namespace AppGalmetraConfiguration
                     Configuration.sqlSourceDB = "";
 
                     //reinit...
-                    Main_.adSelectDataDestinationForm.initFields();
+                    Program.adSelectDataDestinationForm.initFields();
                 }
                 // Saved after the reset check above, which compares the new selection with the old
                 // stored type.
@@ -105,22 +105,22 @@ namespace AppGalmetraConfiguration
 
                 if (dataSourceTypeSQLServer.Checked)
                 {
-                    Main_.sqlSelectDataSourceForm.Show();
+                    Program.sqlSelectDataSourceForm.Show();
                     // Placing the next form at this form's location keeps the wizard in one spot
                     // as pages swap.
-                    Main_.sqlSelectDataSourceForm.Location = Location;
+                    Program.sqlSelectDataSourceForm.Location = Location;
                 }
                 else if (dataSourceTypeActiveDirectory.Checked)
                 {
-                    Main_.adSelectDataDestinationForm.Show();
-                    Main_.adSelectDataDestinationForm.Location = Location;
+                    Program.adSelectDataDestinationForm.Show();
+                    Program.adSelectDataDestinationForm.Location = Location;
                 }
                 else if (dataSourceTypeDC.Checked)
                 {
                     // The call manager choice goes to the same destination form as AD, not a form
                     // of its own.
-                    Main_.adSelectDataDestinationForm.Show();
-                    Main_.adSelectDataDestinationForm.Location = Location;
+                    Program.adSelectDataDestinationForm.Show();
+                    Program.adSelectDataDestinationForm.Location = Location;
                 }
                 this.Hide();
             }

@@ -56,7 +56,7 @@ namespace AppGalmetraConfiguration
 
 		private void back_Click(object sender, EventArgs e)
 		{
-			moveTo(Main_.callManagerInfoForm);
+			moveTo(Program.callManagerInfoForm);
 		}
 
 		private void finish_Click(object sender, EventArgs e)

@@ -8,7 +8,7 @@ using Shared.Net;
 
 namespace AppGalmetraConfiguration
 {
-    public class Main_
+    public class Program
     {
         public static SelectLicense selectLicense;
         public static DataSourceTypeForm dataSourceTypeForm;

@@ -57,31 +57,31 @@ namespace AppGalmetraConfiguration
 				otherPhoneColumn.Items.Clear();
 
 				// The "no filter" and "no phone" entries are added before the column names;
-				// validateFields and sqlFilterColumn_SelectedIndexChanged treat index 0 of
+				// validateFields and filterColumn_SelectedIndexChanged treat index 0 of
 				// filterColumn as "no filter".
 				filterColumn.Items.Add( Configuration.NO_OTHER_FILTER );
 				mobilePhoneColumn.Items.Add( Configuration.NO_MOBILE_PHONE );
 				otherPhoneColumn.Items.Add( Configuration.NO_OTHER_PHONE );
 
-				// Text, ntext and uniqueidentifier columns are excluded here, so they cannot be
-				// picked for names, phones or the filter.
-				DataTable dt = DBTools.getDataTable( Configuration.sourceDbConnectionString, "select distinct sc.name from syscolumns sc inner join sysobjects so on so.id=sc.id inner join systypes st on st.xtype=sc.xtype where so.name = @tableViewName and st.name not in('image', 'timestamp', 'sql_variant', 'uniqueidentifier', 'binary', 'varbinary') " , new SqlParameter("@tableViewName", Configuration.sqlTableViewName ) );
-				for ( int i = 0; i < dt.Rows.Count; i++ )
+				// Image, timestamp, sql_variant, uniqueidentifier and binary columns are excluded here,
+				// so they cannot be picked for names, phones or the filter.
+				DataTable columns = DBTools.getDataTable( Configuration.sourceDbConnectionString, "select distinct sc.name from syscolumns sc inner join sysobjects so on so.id=sc.id inner join systypes st on st.xtype=sc.xtype where so.name = @tableViewName and st.name not in('image', 'timestamp', 'sql_variant', 'uniqueidentifier', 'binary', 'varbinary') " , new SqlParameter("@tableViewName", Configuration.sqlTableViewName ) );
+				for ( int i = 0; i < columns.Rows.Count; i++ )
 				{
-					firstNameColumn.Items.Add( dt.Rows[i]["name"] );
-					lastNameColumn.Items.Add( dt.Rows[i]["name"] );
-					officePhoneColumn.Items.Add( dt.Rows[i]["name"] );
-					mobilePhoneColumn.Items.Add( dt.Rows[i]["name"] );
-					otherPhoneColumn.Items.Add( dt.Rows[i]["name"] );
-					filterColumn.Items.Add( dt.Rows[i]["name"] );
+					firstNameColumn.Items.Add( columns.Rows[i]["name"] );
+					lastNameColumn.Items.Add( columns.Rows[i]["name"] );
+					officePhoneColumn.Items.Add( columns.Rows[i]["name"] );
+					mobilePhoneColumn.Items.Add( columns.Rows[i]["name"] );
+					otherPhoneColumn.Items.Add( columns.Rows[i]["name"] );
+					filterColumn.Items.Add( columns.Rows[i]["name"] );
 				}
 				// The ID list uses a different exclusion set: uniqueidentifier is allowed, but
 				// text and ntext are dropped because validateFields converts the ID to
 				// nvarchar(100) and compares distinct values.
-				DataTable dt1 = DBTools.getDataTable( Configuration.sourceDbConnectionString, "select distinct sc.name from syscolumns sc inner join sysobjects so on so.id=sc.id inner join systypes st on st.xtype=sc.xtype where so.name = @tableViewName and st.name not in('image', 'timestamp', 'sql_variant', 'binary', 'varbinary', 'text', 'ntext') " , new SqlParameter("@tableViewName", Configuration.sqlTableViewName ) );
-				for ( int i = 0; i < dt1.Rows.Count; i++ )
+				DataTable idColumns = DBTools.getDataTable( Configuration.sourceDbConnectionString, "select distinct sc.name from syscolumns sc inner join sysobjects so on so.id=sc.id inner join systypes st on st.xtype=sc.xtype where so.name = @tableViewName and st.name not in('image', 'timestamp', 'sql_variant', 'binary', 'varbinary', 'text', 'ntext') " , new SqlParameter("@tableViewName", Configuration.sqlTableViewName ) );
+				for ( int i = 0; i < idColumns.Rows.Count; i++ )
 				{
-					idColumn.Items.Add( dt1.Rows[i]["name"] );
+					idColumn.Items.Add( idColumns.Rows[i]["name"] );
 				}
 				// Setting Text on a DropDownList combo only selects a matching item, so a saved
 				// column that no longer exists leaves the box empty and validation then fails.
@@ -163,11 +163,7 @@ namespace AppGalmetraConfiguration
 			// keeps the user on this step, and nothing is deleted.
 			if( Configuration.idColumn != idColumn.Text && Configuration.idColumn != "" )
 			{
-				DialogResult result = MessageBox.Show("Changing the id column for user table will result in deleting all the associations betwwen users and tenants. Are you sure you want to do this?", "App-Galmetra Configuration", System.Windows.Forms.MessageBoxButtons.OKCancel);
-				if (DialogResult.OK == result)
-					return true;
-				else
-					return false;
+				return MessageBox.Show("Changing the id column for user table will result in deleting all the associations betwwen users and tenants. Are you sure you want to do this?", "App-Galmetra Configuration", System.Windows.Forms.MessageBoxButtons.OKCancel) == DialogResult.OK;
 			}
 
 			return true;
@@ -185,8 +181,8 @@ namespace AppGalmetraConfiguration
 
 		private void back_Click( object sender, System.EventArgs e )
 		{
-			Main_.sqlSelectDataSourceForm.Show();
-			Main_.sqlSelectDataSourceForm.Location = this.Location;
+			Program.sqlSelectDataSourceForm.Show();
+			Program.sqlSelectDataSourceForm.Location = this.Location;
 			this.Hide();
 		}
 
@@ -197,11 +193,11 @@ namespace AppGalmetraConfiguration
 			if( this.validateFields() )
 			{
 				this.saveFields();
-				Main_.sqlSelectColumnsForm.status = "Configure sql.";
+				Program.sqlSelectColumnsForm.status = "Configure sql.";
 				Configure.getInstance(null).configureSQL( false );
 				//CallManagerInfo
-				Main_.callManagerInfoForm.Show();
-				Main_.callManagerInfoForm.Location = this.Location;
+				Program.callManagerInfoForm.Show();
+				Program.callManagerInfoForm.Location = this.Location;
 				this.Hide();
 			}
 		}
@@ -290,7 +286,7 @@ namespace AppGalmetraConfiguration
 			this.filterColumn.Size = new System.Drawing.Size(264, 21);
 			this.filterColumn.Sorted = true;
 			this.filterColumn.TabIndex = 5;
-			this.filterColumn.SelectedIndexChanged += new System.EventHandler(this.sqlFilterColumn_SelectedIndexChanged);
+			this.filterColumn.SelectedIndexChanged += new System.EventHandler(this.filterColumn_SelectedIndexChanged);
 			// 
 			// label3
 			// 
@@ -458,7 +454,7 @@ namespace AppGalmetraConfiguration
 		/// Index 0 is the "no filter" entry. The default label copies the column name, cut to 12
 		/// characters to match the text box MaxLength.
 		/// </summary>
-		private void sqlFilterColumn_SelectedIndexChanged( object sender, EventArgs e )
+		private void filterColumn_SelectedIndexChanged( object sender, EventArgs e )
 		{
 			if( filterColumn.SelectedIndex != 0 )
 			{

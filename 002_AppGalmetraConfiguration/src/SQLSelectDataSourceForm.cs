@@ -193,8 +193,8 @@ namespace AppGalmetraConfiguration
 		#region Private Functions
 		private void back_Click( object sender, System.EventArgs e )
 		{
-			Main_.dataSourceTypeForm.Location = this.Location;
-			Main_.dataSourceTypeForm.Show();
+			Program.dataSourceTypeForm.Location = this.Location;
+			Program.dataSourceTypeForm.Show();
 			this.Hide();
 		}
 
@@ -205,9 +205,9 @@ namespace AppGalmetraConfiguration
 				this.saveFields();
 				// initFields is called before Show so the column lists are read from the table or
 				// view that was just saved.
-				Main_.sqlSelectColumnsForm.initFields();
-				Main_.sqlSelectColumnsForm.Location = this.Location;
-				Main_.sqlSelectColumnsForm.Show();
+				Program.sqlSelectColumnsForm.initFields();
+				Program.sqlSelectColumnsForm.Location = this.Location;
+				Program.sqlSelectColumnsForm.Show();
 				this.Hide();
 			}
 		}
