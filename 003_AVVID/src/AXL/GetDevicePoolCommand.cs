@@ -18,7 +18,7 @@ namespace AVVID.AXL
 	public class GetDevicePoolCommand : AXLCommand
 	{
 		/// <summary>
-		/// This field is never assigned in the code shown.
+		/// This field is never assigned or read.
 		/// </summary>
 		string name_;
 		public GetDevicePoolCommand(AXLContext axlContext)
@@ -56,7 +56,7 @@ namespace AVVID.AXL
 		/// </summary>
 		public static DevicePool[] parseResponse( string response, bool cm5 )
 		{
-			ArrayList devices = new ArrayList();
+			ArrayList devicePools = new ArrayList();
 			XmlDocument doc = new XmlDocument();
 			doc.Load( new StringReader(response) );
 			XmlNodeList nodes = doc.SelectNodes("//return/row");
@@ -75,9 +75,9 @@ namespace AVVID.AXL
 					d.name = XmlUtils.getChildNodeInnerText(node,"name","");
 					d.fkRegion = XmlUtils.getChildNodeInnerGuid(node,"fkRegion",Guid.Empty);
 				}
-				devices.Add(d);
+				devicePools.Add(d);
 			}
-			return (DevicePool[])devices.ToArray( typeof(DevicePool  ) );
+			return (DevicePool[])devicePools.ToArray( typeof(DevicePool  ) );
 		}
 	}
 }

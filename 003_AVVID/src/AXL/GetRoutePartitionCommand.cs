@@ -51,7 +51,7 @@ namespace AVVID.AXL
 		/// </summary>
 		public static RoutePartition[] parseResponse( string response )
 		{
-			ArrayList devices = new ArrayList();
+			ArrayList routePartitions = new ArrayList();
 			XmlDocument doc = new XmlDocument();
 			doc.Load( new StringReader(response) );
 			XmlNodeList nodes = doc.SelectNodes("//return/row");
@@ -61,9 +61,9 @@ namespace AVVID.AXL
 				d.pkid = XmlUtils.getChildNodeInnerGuid(node,"pkid",Guid.Empty);
 				d.name = XmlUtils.getChildNodeInnerText(node,"name","");
 				d.description = XmlUtils.getChildNodeInnerText(node,"description","");
-				devices.Add(d);
+				routePartitions.Add(d);
 			}
-			return (RoutePartition[])devices.ToArray( typeof(RoutePartition  ) );
+			return (RoutePartition[])routePartitions.ToArray( typeof(RoutePartition  ) );
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace AVVID.AXL
 		override public string ToString()
 		{
 			// The all-zero Guid text is sent as the session id.
-			string GUIDNull = (new Guid("00000000000000000000000000000000")).ToString();
+			string GUIDNull = Guid.Empty.ToString();
 			System.IO.StringWriter s = new System.IO.StringWriter();
 			XmlTextWriter w = new XmlTextWriter(s);
 			w.Formatting = Formatting.Indented;

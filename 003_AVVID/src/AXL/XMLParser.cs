@@ -254,7 +254,7 @@ namespace AVVID.AXL
 			if(callingSearchSpaceId_ != null)
 			{
 				w.WriteStartElement("callingSearchSpace");
-				w.WriteAttributeString("uuid", callingSearchSpaceId_.ToString());
+				w.WriteAttributeString("uuid", callingSearchSpaceId_);
 				w.WriteEndElement();
 			}
 

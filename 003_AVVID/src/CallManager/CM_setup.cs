@@ -52,16 +52,16 @@ namespace AVVID.CallManager
 				};
 
                 //we also need to connect to the master db to add a DB user
-                string connect2 = DBTools.getSSPIConnectionString(cmAddress, "master", 180);
+                string masterConnectionString = DBTools.getSSPIConnectionString(cmAddress, "master", 180);
 
                 // The scripts run in a fixed order against the master database, and the helper
                 // files are copied between Server Setup1 and Server Setup2, so the later scripts
                 // run only after the files are on the server.
                 curScriptFile = Path.Combine(setupFilesPath, "Start MSDTC.sql");
-                DbConfig.runScriptFile(connect2, curScriptFile, namedParams);
+                DbConfig.runScriptFile(masterConnectionString, curScriptFile, namedParams);
 
                 curScriptFile = Path.Combine(setupFilesPath, "Server Setup1.sql");
-                DbConfig.runScriptFile(connect2, curScriptFile, namedParams);
+                DbConfig.runScriptFile(masterConnectionString, curScriptFile, namedParams);
 
                 // The share is mapped with the supplied NT admin account. The returned drive
                 // letter is used to build the copy destinations and to disconnect afterwards.
@@ -71,13 +71,13 @@ namespace AVVID.CallManager
                 copyFileToCallManager("getallips.asp", drive, setupFilesPath);
                 
                 curScriptFile = Path.Combine(setupFilesPath, "Server Setup2.sql");
-                DbConfig.runScriptFile(connect2, curScriptFile, namedParams);
+                DbConfig.runScriptFile(masterConnectionString, curScriptFile, namedParams);
 
                 curScriptFile = Path.Combine(setupFilesPath, "Server Setup3.sql");
-                DbConfig.runScriptFile(connect2, curScriptFile, namedParams);
+                DbConfig.runScriptFile(masterConnectionString, curScriptFile, namedParams);
 
                 curScriptFile = Path.Combine(setupFilesPath, "Restart w3svc.sql");
-                DbConfig.runScriptFile(connect2, curScriptFile, namedParams);
+                DbConfig.runScriptFile(masterConnectionString, curScriptFile, namedParams);
             }
             finally
             {

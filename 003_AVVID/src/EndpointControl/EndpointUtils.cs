@@ -63,10 +63,10 @@ namespace AVVID.EndpointControl
 		/// </summary>
 		public static void sendURL(string url, string userName, string password, string remotePhoneHost, TimeSpan delay, TimeSpan timeToTrySending, int retryNumber, Logger logger)
 		{
-			Thread doThis = 
+			Thread delayedSendThread = 
 				new Thread(
 				new ThreadStart(new SendUrlWithDelay(url, userName, password, remotePhoneHost, delay, timeToTrySending, retryNumber, logger).method));
-			doThis.Start();
+			delayedSendThread.Start();
 		}
 	
 		// Use this to get the phone name

@@ -94,20 +94,20 @@ namespace AVVID.EndpointControl
 		// Used to send command in a somewhat asynchronous way
 		public void asyncSend()
 		{
-			System.Threading.Thread processFinishedCommands = 
+			System.Threading.Thread sendThread = 
 				new System.Threading.Thread(new System.Threading.ThreadStart(syncSendThread));
-			processFinishedCommands.Name = "PostXMLCommand to " + phoneIpAddress_;
-			processFinishedCommands.Start();
+			sendThread.Name = "PostXMLCommand to " + phoneIpAddress_;
+			sendThread.Start();
 		}
 
 		// Used to send command in asynchronous way with a delay before sending
 		public void asyncSendWithDelay(int delayMs)
 		{
 			delayMs_ = delayMs;
-			System.Threading.Thread processFinishedCommands = 
+			System.Threading.Thread sendThread = 
 				new System.Threading.Thread(new System.Threading.ThreadStart(syncSendWithDelayThread));
-			processFinishedCommands.Name = "PostXMLCommand to " + phoneIpAddress_;
-			processFinishedCommands.Start();
+			sendThread.Name = "PostXMLCommand to " + phoneIpAddress_;
+			sendThread.Start();
 		}
 
 		protected void syncSendThread()

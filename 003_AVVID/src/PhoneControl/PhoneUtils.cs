@@ -119,10 +119,10 @@ namespace AVVID.PhoneControl
 		/// </summary>
 		public static void sendURL(string url, string userName, string password, string remotePhoneHost, TimeSpan delay, TimeSpan timeToTrySending, int retryNumber, Logger logger)
 		{
-			Thread doThis = 
+			Thread delayedSendThread = 
 				new Thread(
 				new ThreadStart(new SendUrlWithDelay(url, userName, password, remotePhoneHost, delay, timeToTrySending, retryNumber, logger).method));
-			doThis.Start();
+			delayedSendThread.Start();
 		}
 	
 		// Use this to get the phone name

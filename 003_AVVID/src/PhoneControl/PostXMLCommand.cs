@@ -40,20 +40,20 @@ namespace AVVID.PhoneControl
 		{
 			// The thread is foreground, so an outstanding send can keep the process alive until it
 			// finishes.
-			System.Threading.Thread processFinishedCommands = 
+			System.Threading.Thread sendThread = 
 				new System.Threading.Thread(new System.Threading.ThreadStart(syncSendThread));
-			processFinishedCommands.Name = "PostXMLCommand to " + phoneIpAddress_;
-			processFinishedCommands.Start();
+			sendThread.Name = "PostXMLCommand to " + phoneIpAddress_;
+			sendThread.Start();
 		}
 
 		// Used to send command in asynchronous way with a delay before sending
 		public void asyncSendWithDelay(int delayMs)
 		{
 			delayMs_ = delayMs;
-			System.Threading.Thread processFinishedCommands = 
+			System.Threading.Thread sendThread = 
 				new System.Threading.Thread(new System.Threading.ThreadStart(syncSendWithDelayThread));
-			processFinishedCommands.Name = "PostXMLCommand to " + phoneIpAddress_;
-			processFinishedCommands.Start();
+			sendThread.Name = "PostXMLCommand to " + phoneIpAddress_;
+			sendThread.Start();
 		}
 
 		/// <summary>
