@@ -34,17 +34,17 @@ namespace Shared.DB
 		public static string getUpdateSql(DataTable table, string whereClause)
 		{
 			StringBuilder sb = new StringBuilder("update [" + table.TableName + "] set ");
-			bool first = false;
+			bool afterFirst = false;
 			foreach (DataColumn col in table.Columns)
 			{
 				if (!col.ReadOnly)
 				{
-					if (first)
+					if (afterFirst)
 					{
 						sb.Append(", ");
 					}
 					sb.Append(col.ColumnName + " = @" + col.ColumnName);
-					first = true;
+					afterFirst = true;
 				}
 			}
 			
@@ -57,19 +57,19 @@ namespace Shared.DB
 		{
 			StringBuilder sb = new StringBuilder();
 			StringBuilder vb = new StringBuilder();
-			bool first = false;
+			bool afterFirst = false;
 			foreach (DataColumn col in table.Columns)
 			{
 				if (!col.ReadOnly)
 				{
-					if (first)
+					if (afterFirst)
 					{
 						sb.Append(", ");
 						vb.Append(", ");
 					}
 					sb.Append("["+col.ColumnName+"]");
 					vb.Append("@" + col.ColumnName);
-					first = true;
+					afterFirst = true;
 				}
 			}
 			return String.Format( "insert into [{0}] ( {1} ) values ( {2} ); select scope_identity() id", table.TableName, sb.ToString(), vb.ToString());

@@ -17,7 +17,7 @@ namespace Shared.InterProcess
 			if (signal.status != SignalStatus.ON)
 				return false;
 
-			Thread.Sleep(1000);
+			Thread.Sleep(ts);
 
 			if (signal.status != SignalStatus.OFF)
 				return false;

@@ -37,18 +37,18 @@ namespace Shared.InterProcess
 		public static string runApplication(string path, string arguments, TimeSpan timeout)
 		{
 			string result="";
-			Process processInfo = new Process();
-			processInfo.StartInfo.UseShellExecute = false;
-			processInfo.StartInfo.RedirectStandardError = true;
-			processInfo.StartInfo.RedirectStandardOutput = true;
-			processInfo.StartInfo.FileName = path;
-			processInfo.StartInfo.Arguments = arguments;
-			processInfo.Start();
-			ReadStreamThread readOut = new ReadStreamThread(processInfo.StandardOutput);
+			Process process = new Process();
+			process.StartInfo.UseShellExecute = false;
+			process.StartInfo.RedirectStandardError = true;
+			process.StartInfo.RedirectStandardOutput = true;
+			process.StartInfo.FileName = path;
+			process.StartInfo.Arguments = arguments;
+			process.Start();
+			ReadStreamThread readOut = new ReadStreamThread(process.StandardOutput);
 			Thread readOutThread = new Thread(new ThreadStart(readOut.read));
 			readOutThread.Start();
 
-			ReadStreamThread readErr = new ReadStreamThread(processInfo.StandardError);
+			ReadStreamThread readErr = new ReadStreamThread(process.StandardError);
 			Thread readErrThread = new Thread(new ThreadStart(readErr.read));
 			readErrThread.Start();
 
@@ -59,7 +59,7 @@ namespace Shared.InterProcess
 				Thread.Sleep(10);
 				if (DateTime.Now - startTime > timeout)
 				{
-					processInfo.Kill();
+					process.Kill();
 					break;
 				}
 
@@ -78,14 +78,14 @@ namespace Shared.InterProcess
 		public static void runApplication(string path, string arguments)
 		{
 			string result="";
-			Process processInfo = new Process();
-			processInfo.StartInfo.UseShellExecute = false;
-			processInfo.StartInfo.RedirectStandardError = true;
-			processInfo.StartInfo.FileName = path;
-			processInfo.StartInfo.Arguments = arguments;
-			processInfo.Start();
-			result = processInfo.StandardError.ReadToEnd();
-			processInfo.WaitForExit();
+			Process process = new Process();
+			process.StartInfo.UseShellExecute = false;
+			process.StartInfo.RedirectStandardError = true;
+			process.StartInfo.FileName = path;
+			process.StartInfo.Arguments = arguments;
+			process.Start();
+			result = process.StandardError.ReadToEnd();
+			process.WaitForExit();
 
 			if (result != "")
 				throw new Exception(result);

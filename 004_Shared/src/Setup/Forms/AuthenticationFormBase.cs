@@ -42,7 +42,7 @@ namespace Shared.Setup.Forms
 			return true;
 		}
 
-		private void cmAdminPassword_Leave(object sender, System.EventArgs e)
+		private void password_Leave(object sender, System.EventArgs e)
 		{
 			if (askPasswordTwice)
 			{
@@ -116,7 +116,7 @@ namespace Shared.Setup.Forms
 			this.password.Size = new System.Drawing.Size(248, 20);
 			this.password.TabIndex = 3;
 			this.password.Text = "";
-			this.password.Leave += new System.EventHandler(this.cmAdminPassword_Leave);
+			this.password.Leave += new System.EventHandler(this.password_Leave);
 			// 
 			// passwordLabel
 			// 
