@@ -72,7 +72,7 @@ namespace Tests
 	}
 
 	/// <summary>
-	/// The License Utility's wizards, driven through Workflow as Main_ starts it, with licence files
+	/// The License Utility's wizards, driven through Workflow as Program starts it, with licence files
 	/// (never valid) put in the install folder for the test only.
 	/// </summary>
 	public class LicenseUtilityTests : IClassFixture<LicenseUtilityData>, IDisposable

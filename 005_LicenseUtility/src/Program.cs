@@ -11,7 +11,7 @@ namespace LicenseUtility
 	/// <summary>
 	/// Entry point. It sets up logging before the wizard starts so that later errors can be logged.
 	/// </summary>
-	public class Main_
+	public class Program
 	{
 		[STAThread]
 		static void Main()
