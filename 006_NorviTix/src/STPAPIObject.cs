@@ -486,8 +486,7 @@ namespace NorviTix
                 type = "Normal";
             // With the defaults this gives
             // <Exclusive><Interval>60</Interval><Type>Normal</Type></Exclusive>.
-            string xml = "<Exclusive><Interval>" + exclusivityInterval + "</Interval><Type>" + type + "</Type></Exclusive>";
-            return xml;
+            return "<Exclusive><Interval>" + exclusivityInterval + "</Interval><Type>" + type + "</Type></Exclusive>";
         }
 
         /// <summary>
@@ -540,8 +539,7 @@ namespace NorviTix
             // Element order is style, exclusivity, title, text, prompt, soft keys.
             // SecurityElement.Escape returns null for a null text, which leaves an empty Text
             // element.
-            string xml = xmlHeader + "<PapiText>" + styleXML() + exclusivityXML() + titleXML() + "<Text>" + SecurityElement.Escape(text) + "</Text>" + promptXML() + softKeysXML() + "</PapiText>";
-            return xml;
+            return xmlHeader + "<PapiText>" + styleXML() + exclusivityXML() + titleXML() + "<Text>" + SecurityElement.Escape(text) + "</Text>" + promptXML() + softKeysXML() + "</PapiText>";
         }
     }
 
@@ -614,9 +612,8 @@ namespace NorviTix
         {
             // Location is always written and is 0,0 when the one-argument constructor was used.
             // The image reference is written as href="..." inside the Image element.
-            string xml = xmlHeader + "<PapiImage>" + styleXML() + exclusivityXML() + titleXML() + "<LocationX>" + xLoc + "</LocationX><LocationY>" + yLoc +
+            return xmlHeader + "<PapiImage>" + styleXML() + exclusivityXML() + titleXML() + "<LocationX>" + xLoc + "</LocationX><LocationY>" + yLoc +
                 "</LocationY><Image>href=\"" + SecurityElement.Escape(image) + "\"</Image>" + promptXML() + softKeysXML() + "</PapiImage>";
-            return xml;
         }
     }
 
@@ -1133,13 +1130,10 @@ namespace NorviTix
         /// <returns></returns>
         internal string toXML()
         {
-            string xml = null;
             // Every field is always written. SecurityElement.Escape returns null for null input,
             // so a missing default value gives an empty DefaultValue element.
-            xml = "<InputItem><DisplayName>" + SecurityElement.Escape(displayName) + "</DisplayName><QueryStringParam>" + SecurityElement.Escape(queryStringParam) + "</QueryStringParam>" +
+            return "<InputItem><DisplayName>" + SecurityElement.Escape(displayName) + "</DisplayName><QueryStringParam>" + SecurityElement.Escape(queryStringParam) + "</QueryStringParam>" +
                 "<InputFlags>" + inputFlagString() + "</InputFlags><DefaultValue>" + SecurityElement.Escape(defaultValue) + "</DefaultValue></InputItem>";
-
-            return xml;
         }
     }
 
@@ -1169,12 +1163,9 @@ namespace NorviTix
         /// <returns></returns>
         internal string toXML()
         {
-            string xml = null;
             // A null name or URL gives an empty element, because Escape returns null and
             // concatenation treats null as empty.
-            xml = "<MenuItem><Name>" + SecurityElement.Escape(menuName) + "</Name><URL>" + SecurityElement.Escape(menuUrl) + "</URL></MenuItem>";
-
-            return xml;
+            return "<MenuItem><Name>" + SecurityElement.Escape(menuName) + "</Name><URL>" + SecurityElement.Escape(menuUrl) + "</URL></MenuItem>";
         }
     }
 
@@ -1201,12 +1192,9 @@ namespace NorviTix
         /// <returns></returns>
         internal string toXML()
         {
-            string xml = null;
             // The display name is escaped, so characters such as & and < appear as text on the
             // phone.
-            xml = "<ListItem><DisplayName>" + SecurityElement.Escape(displayName) + "</DisplayName></ListItem>";
-
-            return xml;
+            return "<ListItem><DisplayName>" + SecurityElement.Escape(displayName) + "</DisplayName></ListItem>";
         }
     }
 
