@@ -52,7 +52,7 @@ namespace RemoteUpdate
 			this.btnNext.Text = "Upgrade";
 			this.btnNext.Click  += new System.EventHandler(this.updateButton_Click);
 
-			this.Text = String.Format("{0} Update", "App-Galmetra");
+			this.Text = String.Format("{0} Update", Configuration.APPLICATION_NAME);
 			this.title.Text = "Software Update";
 			this.configLabel.Text = "Update Utility";
 		}

@@ -49,13 +49,13 @@ namespace RemoteUpdate
 			this.targetDirectory = targetDirectory;
 			
 			// Do the HTTP transaction
-			readHttpConfiguration(manifestUrl);
+			readManifest(manifestUrl);
 		}
 		#endregion
 
 		#region Private Methods
 
-		private XmlElement readHttpConfiguration(Uri manifestUrl)
+		private XmlElement readManifest(Uri manifestUrl)
 		{
 			statusCallback("Reading available versions...");
 			String manifestResponse = Http.httpGet(manifestUrl.ToString(), null, null, new TimeSpan(0, 0, 20), 3);
