@@ -103,9 +103,8 @@ namespace WebShared.Controls
 		{
 			// selectedIds is filled only by loadList when setIds is true, that is, when the right
 			// list is built from isSelected; until then it is empty.
-			Hashtable selected = selectedIds;
 			ArrayList ids = new ArrayList();
-			foreach( string id in selected.Keys )
+			foreach( string id in selectedIds.Keys )
 			{
 				ids.Add( id );
 			}
