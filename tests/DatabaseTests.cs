@@ -21,7 +21,7 @@ namespace Tests
 		{
 			DBTools.executeNonQuery(master, "if exists (select * from master..sysdatabases where name = 'DbTests') drop database [DbTests]");
 			DBTools.executeNonQuery(master, "create database [DbTests]");
-			DbConfig.runScriptFile(connection, Path.Combine(Site.Root, "001_AppGalmetra/App_Data/Schema.sql"), new NamedParameter[0]);
+			DbConfig.runScriptFile(connection, Path.Combine(Site.Root, "AppGalmetra/App_Data/Schema.sql"), new NamedParameter[0]);
 		}
 	}
 

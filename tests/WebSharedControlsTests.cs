@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The 008 controls on their example page, each step posted back as a browser posts the form;
+	/// The WebShared.Controls controls on their example page, each step posted back as a browser posts the form;
 	/// the list selector's loads also in-process, as a page's code calls them.
 	/// </summary>
 	public class WebSharedControlsTests
